@@ -1,0 +1,113 @@
+namespace MobileTicket.Forms.Images {
+    /// <summary>
+    ///   Une classe de ressource fortement typée destinée, entre autres, à la consultation des chaînes localisées.
+    /// </summary>
+    // Cette classe a été générée automatiquement par la classe StronglyTypedResourceBuilder
+    // à l'aide d'un outil, telle que ResGen ou Visual Studio.
+    // Pour ajouter ou supprimer un membre, modifiez votre fichier .ResX, puis réexécutez ResGen
+    // avec l'option /str ou régénérez votre projet VS.
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "16.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class HomeMap {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal HomeMap() {
+        }
+        
+        /// <summary>
+        ///   Retourne l'instance ResourceManager, mise en cache, utilisée par cette classe.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("MobileTicket.Forms.Images.HomeMap", typeof(HomeMap).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Remplace la propriété CurrentUICulture du thread actuel pour toutes
+        ///   les recherches de ressources à l'aide de cette classe de ressource fortement typée.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        internal static byte[] IconBeachBikeStation {
+            get {
+                object obj = ResourceManager.GetObject("IconBeachBikeStation", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] IconBikeStation {
+            get {
+                object obj = ResourceManager.GetObject("IconBikeStation", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] IconTransportStation {
+            get {
+                object obj = ResourceManager.GetObject("IconTransportStation", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] PinBus {
+            get {
+                object obj = ResourceManager.GetObject("PinBus", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] PinStation {
+            get {
+                object obj = ResourceManager.GetObject("PinStation", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] PinTram {
+            get {
+                object obj = ResourceManager.GetObject("PinTram", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] pmrparkingfree {
+            get {
+                object obj = ResourceManager.GetObject("pmrparkingfree", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] pmrparkingoccupied {
+            get {
+                object obj = ResourceManager.GetObject("pmrparkingoccupied", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+        
+        internal static byte[] pmrparkingunknow {
+            get {
+                object obj = ResourceManager.GetObject("pmrparkingunknow", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace MobileTicket.Forms.Services
+{
+    /// <summary>
+    /// Plain data holder with an Id and a decimal CurrentAmount.
+    /// </summary>
+    public class Bike
+    {
+       public string Id { get; set; }
+       public decimal CurrentAmount { get; set; }
+    }
+}
