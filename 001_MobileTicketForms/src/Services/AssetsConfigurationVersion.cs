@@ -16,18 +16,7 @@ namespace MobileTicket.Forms.Services
         public IEnumerable<Asset> Content { get; set; }
     }
 
-    public class Asset
+    public class Asset : Braverix.MTicket.Shared.Parking.Asset
     {
-        public int Id { get; set; }
-
-        public int Number { get; set; }
-
-        public string ExternalId { get; set; }
-
-        public double Latitude { get; set; }
-
-        public double Longitude { get; set; }
-
-        public string AreaType { get; set; }
     }
 }

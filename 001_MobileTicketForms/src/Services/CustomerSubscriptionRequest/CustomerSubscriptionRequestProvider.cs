@@ -39,13 +39,8 @@ namespace MobileTicket.Forms.Services.CustomerSubscriptionRequest
         }
     }
 
-    public class CustomerSubscriptionRequestIdentity
+    public class CustomerSubscriptionRequestIdentity : Braverix.MTicket.Shared.Account.CustomerSubscriptionRequest.CustomerSubscriptionRequestIdentity
     {
-        public string FirstName { get; set; }
-        public string Name { get; set; }
-        public System.DateTime BirthDate { get; set; }
-        public string Email { get; set; }
-        public bool AgreeToReceiveCommercials { get; set; }
         public CustomerSubscriptionRequestIdentityPictureDocument Picture { get; set; }
         public List<CustomerSubscriptionRequestIdentityDocument> Documents { get; set; } = new List<CustomerSubscriptionRequestIdentityDocument>();
         public List<CustomerSubscriptionRequestParentalAuthorizationDocument> ParentalAuthorizationDocuments { get; set; } = new List<CustomerSubscriptionRequestParentalAuthorizationDocument>();
@@ -83,20 +78,12 @@ namespace MobileTicket.Forms.Services.CustomerSubscriptionRequest
         }
     }
 
-    public class CustomerSubscriptionRequestAddress
+    public class CustomerSubscriptionRequestAddress : Braverix.MTicket.Shared.Account.CustomerSubscriptionRequest.CustomerSubscriptionRequestAddress
     {
         /// <summary>
         /// Must not be set to null, because GetAttachments enumerates it without a check.
         /// </summary>
         public List<CustomerSubscriptionRequestResidenceDocument> Documents { get; set; } = new List<CustomerSubscriptionRequestResidenceDocument>();
-        public string HouseNumber { get; set; }
-        public string Street { get; set; }
-        public string City { get; set; }
-        public string Country { get; set; }
-        public string PostalCode { get; set; }
-        public int? InseeCode { get; set; }
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
 
         public IEnumerable<Attachement> GetAttachments()
         {

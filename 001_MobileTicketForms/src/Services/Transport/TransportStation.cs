@@ -12,17 +12,7 @@ namespace MobileTicket.Forms.Services.Transport
         public IEnumerable<GroupedStop> Content { get; set; }
     }
 
-    public class GroupedStop
+    public class GroupedStop : Braverix.MTicket.Shared.Transport.GroupedStop
     {
-        /// <summary>
-        /// A grouped stop can carry several ids under one name and position.
-        /// </summary>
-        public IEnumerable<string> Id { get; set; }
-
-        public string Name { get; set; }
-
-        public double Latitude { get; set; }
-
-        public double Longitude { get; set; }
     }
 }
