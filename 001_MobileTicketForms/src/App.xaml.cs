@@ -15,7 +15,7 @@ using Xamarin.Forms.Xaml;
 namespace MobileTicket.Forms
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class App : Application
+	public partial class App : Xamarin.Forms.Application
 	{
 		public App (AppSetup setup)
 		{
@@ -32,7 +32,7 @@ namespace MobileTicket.Forms
             NotificationCenter.Current.NotificationTapped += Current_NotificationTapped;
             
             // Assumes the resource exists; if missing the cast from null throws.
-            Application.Current.Resources.TryGetValue("VioletBraverix", out object violetBraverix);
+            Xamarin.Forms.Application.Current.Resources.TryGetValue("VioletBraverix", out object violetBraverix);
             MainPage = new NavigationPage(new HomePageMapView())
             {
                 BarBackgroundColor = (Color)violetBraverix,

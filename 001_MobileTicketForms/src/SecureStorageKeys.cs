@@ -26,6 +26,11 @@ namespace MobileTicket.Forms
         public const string NotificationProviderToken = "MTICKET:NOTIFICATION_PROVIDER_TOKEN";
         public const string NotificationPush = "MTICKET:NOTIFICATION_PUSH";
         public const string TransportStationsUpdate = "MTICKET:TRANSPORT_STATIONS_UPDATE";
+        public const string TokenApiKey = TokenApi;
+        public const string ContractsUpdateKey = ContractsUpdate;
+        public const string BLEAuthenticationKey = BLEAuthentication;
+        public const string NOTIFICATION_PUSH = NotificationPush;
+        public const string TRANSPORT_STATIONS_UPDATE = TransportStationsUpdate;
 
         public class AuthenticationData
         {

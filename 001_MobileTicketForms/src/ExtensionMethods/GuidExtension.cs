@@ -42,7 +42,7 @@ namespace MobileTicket.Forms.ExtensionMethods
         /// The reversal is its own inverse, so this undoes ToLinearByteArray. The input must hold
         /// at least 16 bytes.
         /// </summary>
-        public static Guid FromLinearByteArray(byte[] bytes)
+        public static Guid FromLinearByteArray(this byte[] bytes)
         {
             return new Guid(ReverseBytes(bytes));
         }

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using MobileTicket.Forms.Security;
 using MobileTicket.Forms.Services;
 using MobileTicket.Forms.Util;
 using Newtonsoft.Json;
@@ -13,7 +12,7 @@ namespace MobileTicket.Forms.ExtensionMethods
         /// </summary>
         /// <param name="key">Data Store Key</param>
         /// <returns>Data (if there is any)</returns>
-        public static async Task<T> GetDataAsync<T>(string key) where T : class
+        public static async Task<T> GetDataAsync<T>(this string key) where T : class
         {
             // ConfigureAwait(false) lets the continuation run off the UI thread, so callers must
             // marshal back themselves before touching UI.
@@ -35,7 +34,7 @@ namespace MobileTicket.Forms.ExtensionMethods
         /// <param name="data">Data (or null if you dont care)</param>
         /// <typeparam name="T">Type of properties.persistence object.</typeparam>
         /// <returns>Awaitable task</returns>
-        public static async Task SetDataAsync<T>(string key, T data) where T : class
+        public static async Task SetDataAsync<T>(this string key, T data) where T : class
         {
             // A null value leaves any existing entry unchanged rather than clearing it.
             if (data == null)

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Resources;
 using CommonServiceLocator;
-using Images;
 using MobileTicket.Forms.Images;
 
 namespace MobileTicket.Forms.Images

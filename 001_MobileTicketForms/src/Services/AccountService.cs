@@ -10,7 +10,6 @@ using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Infrastructure.CustomException;
 using MobileTicket.Forms.Infrastructure.Http;
 using MobileTicket.Forms.Localisation;
-using MobileTicket.Forms.Services.Integration.Providers;
 using Microsoft.AppCenter.Analytics;
 using Braverix.MTicket.Shared.Account;
 using Xamarin.Essentials;
@@ -190,10 +189,10 @@ namespace MobileTicket.Forms.Services
             {
                 // Local wipe order: secure storage, files, provider caches, then the started flag
                 // is written back, because RemoveAll erased it too.
-                SecureStorage.RemoveAll();
+                Xamarin.Essentials.SecureStorage.RemoveAll();
                 FilePaths.ClearFiles();
                 _providerService.ClearAllLocalCaches();
-                await SecureStorage.SetAsync("APP:ALREADY_STARTED", true.ToString());
+                await Xamarin.Essentials.SecureStorage.SetAsync("APP:ALREADY_STARTED", true.ToString());
             }
             else
             {

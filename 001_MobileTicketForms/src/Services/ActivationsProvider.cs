@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
 using MobileTicket.Forms.Configuration;
-using MobileTicket.Forms.Extensions;
 using MobileTicket.Forms.Infrastructure.Http;
 using Newtonsoft.Json;
 using Braverix.MTicket.Shared.Transport;

@@ -1,7 +1,7 @@
 using Autofac;
 using CommonServiceLocator;
 using MobileTicket.Forms.ExtensionMethods;
-using MobileTicket.Forms.Infrastructure.Controls.Ble;
+using MobileTicket.Forms.Infrastructure.Exceptions;
 using MobileTicket.Forms.Infrastructure.Http;
 using MobileTicket.Forms.Services;
 using MobileTicket.Forms.Services.AccessControl;
@@ -261,11 +261,11 @@ namespace MobileTicket.Forms.Services
                     {
                         if (result.Value)
                         {
-                            this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Opened }, null, null);
+                            this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Opened }, null, null);
                         }
                         else
                         {
-                            this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = "Pas de validation" }, null, null);
+                            this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = "Pas de validation" }, null, null);
                         }
                     }
                     else
@@ -470,7 +470,7 @@ namespace MobileTicket.Forms.Services
                         throw new BLEAccessRefusedException(string.Format(Localisation.Translations.BLEACCESSVIEW_UNABLEACCESS, openResult[0].ToString("X2")));
                     };
 
-                    this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Opened }, null, null);
+                    this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Opened }, null, null);
 
                     return true;
                 }
@@ -483,15 +483,15 @@ namespace MobileTicket.Forms.Services
             }
             catch (DeviceConnectionException)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_PROBLEMACCESSDOOR }, null, null);
+                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_PROBLEMACCESSDOOR }, null, null);
             }
             catch (BLEAccessRefusedException ex)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }, null, null);
+                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }, null, null);
             }
             catch (BLECertificateValidityException ex)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }, null, null);
+                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }, null, null);
                 try
                 {
                     // An expired certificate is dropped, and fetching the HTTP client then obtains
@@ -508,7 +508,7 @@ namespace MobileTicket.Forms.Services
             }
             catch (Exception ex)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_ERRORWHILEACCESSREQUEST }, null, null);
+                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_ERRORWHILEACCESSREQUEST }, null, null);
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
 

@@ -37,6 +37,7 @@ namespace MobileTicket.Forms.Services
         public enum BleDoorStatus
         {
             Opened,
+            Open = Opened,
             Closed
         }
     }

@@ -1,4 +1,5 @@
 using MobileTicket.Forms.Infrastructure.Http;
+using Braverix.MTicket.Shared.BikeRental;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-using Microsoft.AppCenter;
+using Crashes = Microsoft.AppCenter.Crashes;
 using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Infrastructure.Http;

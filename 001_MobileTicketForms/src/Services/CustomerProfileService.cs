@@ -1,4 +1,4 @@
-using Microsoft.AppCenter;
+using Crashes = Microsoft.AppCenter.Crashes;
 using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Infrastructure.Http;
 using MobileTicket.Forms.Messages;
@@ -262,7 +262,7 @@ namespace MobileTicket.Forms.Services
             var request = _customerSubscriptionRequestProvider.CurrentSubscriptionRequest;
             var postBody = new Braverix.MTicket.Shared.Account.CustomerSubscriptionRequest.CustomerSubscriptionRequest()
             {
-                Identity = new CustomerSubscriptionRequestIdentity()
+                Identity = new Braverix.MTicket.Shared.Account.CustomerSubscriptionRequest.CustomerSubscriptionRequestIdentity()
                 {
                     Name = request.Identity.Name,
                     FirstName = request.Identity.FirstName,
@@ -270,7 +270,7 @@ namespace MobileTicket.Forms.Services
                     AgreeToReceiveCommercials = request.Identity.AgreeToReceiveCommercials,
                     BirthDate = request.Identity.BirthDate
                 },
-                Address = new CustomerSubscriptionRequestAddress()
+                Address = new Braverix.MTicket.Shared.Account.CustomerSubscriptionRequest.CustomerSubscriptionRequestAddress()
                 {
                     HouseNumber = request.Address.HouseNumber,
                     Street = request.Address.Street,

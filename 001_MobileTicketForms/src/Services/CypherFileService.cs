@@ -22,8 +22,8 @@ namespace MobileTicket.Forms.Services
 
         public async Task Configure()
         {
-            var keyString = await SecureStorage.GetAsync(Key);
-            var ivString = await SecureStorage.GetAsync(Iv);
+            var keyString = await Xamarin.Essentials.SecureStorage.GetAsync(Key);
+            var ivString = await Xamarin.Essentials.SecureStorage.GetAsync(Iv);
 
             // If either value is missing, both are regenerated. Files written under the old pair
             // then no longer decrypt, and ReadEncrypted returns null for them.
@@ -39,8 +39,8 @@ namespace MobileTicket.Forms.Services
                     _key = myAes.Key;
                     _iv = myAes.IV;
 
-                    await SecureStorage.SetAsync(Key, Convert.ToBase64String(_key));
-                    await SecureStorage.SetAsync(Iv, Convert.ToBase64String(_iv));
+                    await Xamarin.Essentials.SecureStorage.SetAsync(Key, Convert.ToBase64String(_key));
+                    await Xamarin.Essentials.SecureStorage.SetAsync(Iv, Convert.ToBase64String(_iv));
                 };
             }
             else

@@ -1,4 +1,4 @@
-using Microsoft.AppCenter;
+using Crashes = Microsoft.AppCenter.Crashes;
 using MobileTicket.Forms.ExtensionMethods;
 using System;
 using System.Threading.Tasks;

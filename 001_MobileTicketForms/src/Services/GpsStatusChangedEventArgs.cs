@@ -1,7 +1,6 @@
 using System;
 using MobileTicket.Forms.Localisation;
 using Xamarin.Essentials;
-using MobileTicket.Forms.Convertors;
 using Microsoft.AppCenter.Crashes;
 
 namespace MobileTicket.Forms.Services

@@ -63,8 +63,8 @@ namespace MobileTicket.Forms.Services
                 Card = new Stripe.TokenCardOptions
                 {
                     Number = number,
-                    ExpMonth = expiryMonth,
-                    ExpYear = expiryYear,
+                    ExpMonth = expiryMonth.ToString(),
+                    ExpYear = expiryYear.ToString(),
                     Cvc = cvv,
                     Name = name
                 }
@@ -75,7 +75,7 @@ namespace MobileTicket.Forms.Services
             // throws for shorter input. The card is shown as valid until the last second of its
             // expiry month, e.g. 2/2028 gives 29 Feb 2028 23:59:59 in local base offset.
             var displayedCard = new DisplayedCard(id: -1,
-                                           last4: number.Substring(15, 4),
+                                           last4Digits: number.Substring(15, 4),
                                            new DateTimeOffset(expiryYear, expiryMonth, DateTime.DaysInMonth(expiryYear, expiryMonth), 23, 59, 59, offset: Local.BaseUtcOffset));
 
             var creditCard = new CreateCreditCard
@@ -101,7 +101,7 @@ namespace MobileTicket.Forms.Services
             // Id -1 marks a card held in memory and not saved on the server.
             var displayedCard = new DisplayedCard(
                 id: -1,
-                last4: last4,
+                last4Digits: last4,
                 new DateTimeOffset(expiryYear, expiryMonth, DateTime.DaysInMonth(expiryYear, expiryMonth), 23, 59, 59, offset: Local.BaseUtcOffset)
             );
 
@@ -392,8 +392,8 @@ namespace MobileTicket.Forms.Services
                 Card = new Stripe.TokenCardOptions
                 {
                     Number = number,
-                    ExpMonth = expiryMonth,
-                    ExpYear = expiryYear,
+                    ExpMonth = expiryMonth.ToString(),
+                    ExpYear = expiryYear.ToString(),
                     Cvc = cvv,
                     Name = name
                 }

@@ -1,4 +1,5 @@
 using MobileTicket.Forms.Infrastructure.Http;
+using Braverix.MTicket.Shared.Itinerary;
 using Microsoft.AppCenter.Crashes;
 using System;
 using System.Collections.Generic;

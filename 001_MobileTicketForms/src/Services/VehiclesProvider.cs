@@ -11,7 +11,6 @@ using Braverix.MTicket.Shared.Vehicle;
 using Xamarin.Essentials;
 using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Configuration;
-using SecureStorageKeys = MobileTicket.Forms.ExtensionMethods.Keys.SecureStorageKeys;
 
 namespace MobileTicket.Forms.Services
 {
@@ -64,7 +63,7 @@ namespace MobileTicket.Forms.Services
                 // and checked 10:00:01.2 means a fetch.
                 if (force || _cache == null || lastUpdate == null || DateTime.UtcNow.Subtract(TimeSpan.FromSeconds(1)) > lastUpdate.LastUpdatedAt)
                 {
-                    await HttpPolicy.ExecuteAsync(UpdateFromServerAsync, cancellationToken, silently: silently).ConfigureAwait(false);
+                    await HttpPolicy.ExecuteAsync(UpdateFromServerAsync, cancellationToken, silently).ConfigureAwait(false);
 
                     // Reloads from the file just written; when the file is missing, the cache
                     // keeps the items set by the download.

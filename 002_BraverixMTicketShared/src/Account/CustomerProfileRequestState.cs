@@ -10,6 +10,7 @@ namespace Braverix.MTicket.Shared.Account
         /// </summary>
         Pending = 1,
         Accepted = 2,
-        Refused = 3
+        Refused = 3,
+        Processing = 4
     }
 }

@@ -15,6 +15,10 @@ namespace Braverix.MTicket.Shared.Account
         /// <summary>
         /// Résident de Montpellier avec Gratuité tous les jours
         /// </summary>
-        ResidentGratuiteTotale = 2
+        ResidentGratuiteTotale = 2,
+
+        Resident = 3,
+
+        Scholarship = 4
     }
 }

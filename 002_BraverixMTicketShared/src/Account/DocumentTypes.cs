@@ -26,5 +26,13 @@ namespace Braverix.MTicket.Shared.Account
         /// Autorisation parentale
         /// </summary>
         ParentAuthorization = 4,
+
+        Residence = 5,
+
+        Identity = 6,
+
+        IdentityPicture = 7,
+
+        ParentalAuthorization = 8,
     }
 }

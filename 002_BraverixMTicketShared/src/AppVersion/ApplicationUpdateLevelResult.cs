@@ -14,7 +14,7 @@ namespace Braverix.MTicket.Shared.AppVersion
         /// 2 : obligatoire une date programmer (start + 5j)
         /// 3 : obligatoire tout de suite
         /// </summary>
-        public int UpdatePriority { get; set; }
+        public ApplicationUpdatePriority UpdatePriority { get; set; }
 
         /// <summary>
         /// Date de fin de tolerance de mise a jour (en 3j)

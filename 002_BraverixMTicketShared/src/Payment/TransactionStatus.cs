@@ -48,8 +48,18 @@ namespace Braverix.MTicket.Shared.Payment
         /// <summary>
         /// La transaction est en erreur. Il est recommandé de laisser le client retenter l'opération pour forcer une tentative future de finalisation de paiement
         /// </summary>
-        Error = 10
+        Error = 10,
 
-        
+        Pending = 11,
+
+        WaitingFor3DSecureAuthentication = 12,
+
+        Paid = 13,
+
+        DelayedFinished = 14,
+
+        Refused = 15,
+
+        TimedOut = 16
     }
 }

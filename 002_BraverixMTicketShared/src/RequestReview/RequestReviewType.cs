@@ -10,6 +10,8 @@ namespace Braverix.MTicket.Shared.RequestReview
         /// </summary>
         Satisfied = 1,
         NotSatisfied = 2,
-        HideForever = 3
+        HideForever = 3,
+        Positive = 4,
+        Negative = 5
     }
 }

@@ -18,7 +18,6 @@ using MobileTicket.Forms.Infrastructure.Cancellation;
 using MobileTicket.Forms.Localisation;
 using MobileTicket.Forms.Messages;
 using MobileTicket.Forms.Services;
-using MobileTicket.Forms.Services.UserInterface;
 using Braverix.MTicket.Shared.Parking;
 using Braverix.MTicket.Shared.Payment;
 using Xamarin.Forms;
@@ -479,7 +478,7 @@ namespace MobileTicket.Forms.Content.ViewModels
                         await _paymentService.CreateTransactionAsync(bikeRentalTransactionRequest, CancellationTokenSource.Token);
                         // Activations are refreshed after payment so that Get below returns the
                         // newly paid deposit ticket.
-                        await _bikeRentalTicketActivationsProvider.RefreshAsync(CancellationTokenSource.Token, forceRefresh: false);
+                        await _bikeRentalTicketActivationsProvider.RefreshAsync(CancellationTokenSource.Token, silently: false);
                         MessagingCenter.Send(Application.Current, AppMessage.BikeRentalTicketCreated);
                         // The checkout page is popped before the ticket carousel is shown modally,
                         // so closing the carousel does not return to checkout.

@@ -10,7 +10,6 @@ using Microsoft.AppCenter.Crashes;
 using Braverix.MTicket.Shared;
 using Braverix.MTicket.Shared.ConfigVersion;
 using Braverix.MTicket.Shared.Parking;
-using Braverix.MTicket.Shared.Transit;
 using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.Content.Models;
 using MobileTicket.Forms.Content.Views.ParkingTickets;
@@ -20,7 +19,6 @@ using ZXing.Common;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using MobileTicket.Forms.Annotations;
-using MobileTicket.Forms.Helpers;
 using MobileTicket.Forms.Localisation;
 
 namespace MobileTicket.Forms.Content.ViewModels

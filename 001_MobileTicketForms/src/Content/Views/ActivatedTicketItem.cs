@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MobileTicket.Forms.Helpers;
 using MobileTicket.Forms.Services;
 using CommonServiceLocator;
 

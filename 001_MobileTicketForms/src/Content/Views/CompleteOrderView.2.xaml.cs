@@ -2,10 +2,8 @@ using System;
 using MobileTicket.Forms.Infrastructure.DependenceInjection;
 using MobileTicket.Forms.Infrastructure.Log;
 using MobileTicket.Forms.ViewModels;
-using MobileTicket.Shared.Transactions.Dtos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using MobileTicket.Forms.Content.Views.PaymentPages;
 using CreditCardDto = MobileTicket.Forms.ViewModels.CreditCardDto;
 using MobileTicket.Forms.Infrastructure.Navigation;
 

@@ -8,7 +8,6 @@ namespace MobileTicket.Forms.Content.Views
     /// <summary>
     /// La page de confirmation du panier
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompleteOrderView : ContentPage, IActivateOnShellChange
     {
         public CompleteOrderView()

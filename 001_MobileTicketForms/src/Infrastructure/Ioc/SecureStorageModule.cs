@@ -1,6 +1,6 @@
 using Autofac;
 using MobileTicket.Forms.Services.SecureStorage;
-using SecureStorageKeys;
+using static MobileTicket.Forms.SecureStorageKeys;
 
 namespace MobileTicket.Forms.Infrastructure.Ioc
 {

@@ -11,22 +11,15 @@ using CommonServiceLocator;
 using Microsoft.AppCenter.Crashes;
 using MobileTicket.Forms.Annotations;
 using MobileTicket.Forms.Content.Models;
-using MobileTicket.Forms.Content.Models.ParkingTickets;
-using MobileTicket.Forms.Content.ViewModels.AccountVehicleList;
-using MobileTicket.Forms.Content.ViewModels.BikeRentalTicket;
-using MobileTicket.Forms.Content.ViewModels.CompleteOrder;
 using MobileTicket.Forms.Content.ViewModels.ParkingTickets;
 using MobileTicket.Forms.Content.ViewModels.TravelTickets;
 using MobileTicket.Forms.Content.Views;
-using MobileTicket.Forms.Content.Views.ActivatedProduct;
 using MobileTicket.Forms.Content.Views.BleAccess;
 using MobileTicket.Forms.Content.Views.ETickets;
 using MobileTicket.Forms.Content.Views.ParkingTickets;
 using MobileTicket.Forms.Content.Views.TravelTickets;
 using MobileTicket.Forms.Content.Views.UserAccount.ResidentRequest;
-using MobileTicket.Forms.Core;
 using MobileTicket.Forms.ExtensionMethods;
-using MobileTicket.Forms.Helpers;
 using MobileTicket.Forms.Images;
 using MobileTicket.Forms.Localisation;
 using MobileTicket.Forms.Messages;
@@ -150,6 +143,179 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
 
         public INavigation Navigation { get; internal set; }
 
+        public HomePageMapViewModel(ITransportStationProvider transportStationsProvider,
+            IBikeRentalService bikeRentalService,
+            IPmrParkingService pmrParkingService,
+            IProvideActivations activationsProvider,
+            IProvideActivationDate activationDateProvider,
+            IParkingActivationsProvider parkingActivationsProvider,
+            INotificationService notificationService,
+            IProvideAppVersionUpdateStatus appVersionUpdateStatusProvider,
+            IProvideBikeRentalTicketActivations bikeRentalTicketActivationsProvider,
+            IProvideContracts contractsProvider,
+            IProvideProductConfigurationVersion productConfigurationVersionProvider,
+            IAssetsService assetsService,
+            IStreetLineService streetLineService,
+            IDisplayCustomAlertService displayCustomAlertService,
+            IQuickAccessTransportTicketProvider quickAccessTransportTicketProvider,
+            ILoadingPageService loadingPageService)
+        {
+            this._transportStationsProvider = transportStationsProvider;
+            this._bikeRentalService = bikeRentalService;
+            this._pmrParkingService = pmrParkingService;
+            this._activationsProvider = activationsProvider;
+            this._activationDateProvider = activationDateProvider;
+            this._parkingActivationsProvider = parkingActivationsProvider;
+            this._notificationService = notificationService;
+            this._appVersionUpdateStatusProvider = appVersionUpdateStatusProvider;
+            this._bikeRentalTicketActivationsProvider = bikeRentalTicketActivationsProvider;
+            this._contractsProvider = contractsProvider;
+            this._productConfigurationVersionProvider = productConfigurationVersionProvider;
+            this._assetsService = assetsService;
+            this._streetLineService = streetLineService;
+            this._displayCustomAlertService = displayCustomAlertService;
+            this._quickAccessTransportTicketProvider = quickAccessTransportTicketProvider;
+            this._loadingPageService = loadingPageService;
+
+            // Every layer starts empty, so AddPinsInZone can walk all of them before each one has
+            // been loaded.
+            this._pins = new ObservableCollection<Place>();
+            this.TransportStations = Enumerable.Empty<Place>();
+            this.BikeStations = Enumerable.Empty<Place>();
+            this.PmrParkings = Enumerable.Empty<Place>();
+            this.StreetParkings = Enumerable.Empty<Place>();
+            this.CurrentActivations = new ObservableCollection<ProductActivatedModel>();
+
+            // Same choice as the departures panel: a rider holding a contract or an active free
+            // ride goes to activation, anyone else to purchase.
+            GoToTravelTicketCommand = new Command(async () =>
+            {
+                var contracts = this._contractsProvider.Get();
+                if (contracts != null && (contracts.Any() || this._contractsProvider.GetActiveFreeRideProduct().HasValue))
+                {
+                    await Application.Current.MainPage.Navigation.PushAsync(new ActivateTravelTicketView(), true);
+                    return;
+                }
+
+                await Application.Current.MainPage.Navigation.PushAsync(new BuyTravelTicketsView(), true);
+            });
+
+            GoToBikeRentalCommand = new Command(async () => await GoToBikeRental());
+
+            // The quick access contract is activated the same way as from the activation list,
+            // confirmation dialog included.
+            GoToQuickAccessContractCommand = new Command(async () =>
+            {
+                if (this.QuickAccessContract != null)
+                {
+                    await ServiceLocator.Current.GetInstance<ActivateTravelTicketViewModel>().ActivateTicket(this.QuickAccessContract);
+                }
+            });
+
+            // The open flags keep a second tap from stacking another access popup; the access
+            // view reports its closing for both kinds of door with OpenBikeParkClosed.
+            GoToBikeParkBleAccessCommand = new Command(() =>
+            {
+                if (this._bikeParkOpened) { return; }
+
+                this._bikeParkOpened = true;
+                this._displayCustomAlertService.ShowCustomerAlert(new BleAccessView(Translations.BIKEPARKACCESSVIEW_TITLE, BleAccessDeviceType.BikePark));
+            });
+            GoToPnRBleAccessCommand = new Command(() =>
+            {
+                if (this._parkNRideOpened) { return; }
+
+                this._parkNRideOpened = true;
+                this._displayCustomAlertService.ShowCustomerAlert(new BleAccessView(Translations.HOMEVIEW_PARKANDRIDE, BleAccessDeviceType.ParkAndRide));
+            });
+            MessagingCenter.Subscribe<Application>(this, AppMessage.OpenBikeParkClosed, sender =>
+            {
+                this._bikeParkOpened = false;
+                this._parkNRideOpened = false;
+            });
+
+            // No content exists yet for the patrimony layer.
+            GoToPatrimonyCommand = new Command(async () =>
+                await Application.Current.MainPage.DisplayAlert(Translations.HOMEVIEW_PATRIMONY, Translations.HOMEVIEW_AVAILABLESOON, Translations.GLOBAL_ERRORMODAL_RETURN));
+
+            // Parking on a disabled bay is paid with a vehicle holding the disability badge, so
+            // only those vehicles are listed.
+            GoToPmrParkingCommand = new Command(async () =>
+                await Application.Current.MainPage.Navigation.PushAsync(new VehicleListView(null, true), true));
+
+            GoToPmrNavigationCommand = new Command<Place>(async place =>
+            {
+                if (place != null)
+                {
+                    await Xamarin.Essentials.Map.OpenAsync(new Location(place.Position.Latitude, place.Position.Longitude),
+                        new MapLaunchOptions { NavigationMode = NavigationMode.Driving });
+                }
+            });
+
+            GoToResidentRequestCommand = new Command(async () =>
+                await Application.Current.MainPage.Navigation.PushAsync(new ResidentRequestView(), true));
+
+            // Any change of tickets, vehicles or profile rebuilds the activations strip from the
+            // providers' caches; new stops are turned into pins once their refresh has ended.
+            MessagingCenter.Subscribe<Application>(this, AppMessage.TravelTicketActivationUpdated, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.TravelTicketActivated, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.TravelTicketPassengerAdded, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.ParkingTicketCreated, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.BikeRentalTicketCreated, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.VehicleCreated, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.VehicleDeleted, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.CustomerProfileUpdate, sender => RefreshActivations());
+            MessagingCenter.Subscribe<Application>(this, AppMessage.TravelStationsLoaded, async sender => await LoadTransportStations());
+        }
+
+        /// <summary>
+        /// Shows the rider's bike ticket when one is held, otherwise opens the order of a new one
+        /// at the configured deposit and hourly prices.
+        /// </summary>
+        private async Task GoToBikeRental()
+        {
+            try
+            {
+                Device.BeginInvokeOnMainThread(() => this._loadingPageService.ShowLoadingPage());
+
+                var ticket = this._bikeRentalTicketActivationsProvider.Get();
+                if (ticket != null)
+                {
+                    var activation = new BikeRentalProductActivatedModel(ticket)
+                    {
+                        BikeRentsPendingCount = (await this._bikeRentalService.GetBikes(CancellationToken.None)).Count(),
+                        BikeRentsEstimateAmount = await this._bikeRentalService.GetEstimateRentalAmount(CancellationToken.None)
+                    };
+
+                    await Application.Current.MainPage.Navigation.PushModalAsync(new ETicketsCarouselView(activation, new[] { activation }));
+                    return;
+                }
+
+                var configuration = await this._productConfigurationVersionProvider.GetAsync(CancellationToken.None);
+                var productHour = configuration?.ToProductOrderItems(ProductOrderType.BikeRentalHour).FirstOrDefault();
+                var productDeposit = configuration?.ToProductOrderItems(ProductOrderType.BikeRentalDeposit).FirstOrDefault();
+
+                if (productHour == null || productDeposit == null)
+                {
+                    await Application.Current.MainPage.DisplayAlert(Translations.GLOBAL_ERRORMODAL_TITLE,
+                        Translations.GLOBAL_ERRORMODAL_UNABLECONNECT, Translations.GLOBAL_ERRORMODAL_RETURN);
+                    return;
+                }
+
+                await Application.Current.MainPage.Navigation.PushAsync(new CompleteOrderView(productDeposit.Price, productHour.Price), true);
+            }
+            catch (Exception e)
+            {
+                Crashes.TrackError(e);
+                await Application.Current.MainPage.DisplayAlert(Translations.GLOBAL_ERRORMODAL_TITLE,
+                    Translations.GLOBAL_ERRORMODAL_UNABLECONNECT, Translations.GLOBAL_ERRORMODAL_RETURN);
+            }
+            finally
+            {
+                Device.BeginInvokeOnMainThread(() => this._loadingPageService.HideLoadingPage());
+            }
+        }
+
         /// <summary>
         /// The finalizer drops the MessagingCenter subscriptions for this instance, so no handler
         /// outlives the view model.
@@ -165,6 +331,7 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
             MessagingCenter.Unsubscribe<Application>(this, AppMessage.VehicleDeleted);
             MessagingCenter.Unsubscribe<Application>(this, AppMessage.CustomerProfileUpdate);
             MessagingCenter.Unsubscribe<Application>(this, AppMessage.TravelStationsLoaded);
+            MessagingCenter.Unsubscribe<Application>(this, AppMessage.OpenBikeParkClosed);
         }
 
         /// <summary>
@@ -396,7 +563,7 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
         public async Task LoadTransportStations()
         {
             // Reads the cached stations. When nothing is cached, a refresh is started and
-            // TransportStations keeps its previous value, which is null on the first load.
+            // TransportStations keeps its previous value, which is empty on the first load.
             var result = _transportStationsProvider.Get();
 
             if (result != null && result.Content != null)
@@ -490,8 +657,8 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
 
         public Place SearchStreetParking(string number)
         {
-            // StreetParkings stays null until LoadStreetParkings has run, so both searches need
-            // that load to come first.
+            // StreetParkings stays empty until LoadStreetParkings has run, so both searches find
+            // nothing before that load.
             if (StreetParkings.Any())
             {
                 // This is a prefix match on the bay number. It returns a pin only when exactly one

@@ -10,7 +10,6 @@ using System.Windows.Input;
 using MobileTicket.Forms.Annotations;
 using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.Content.Models;
-using MobileTicket.Forms.Content.ViewModels.OwnPasses;
 using MobileTicket.Forms.Content.Views.TravelTickets;
 using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Localisation;
@@ -113,10 +112,10 @@ namespace MobileTicket.Forms.Content.ViewModels.TravelTickets
             RefreshContractListCommand = new Xamarin.Forms.Command(async () =>
             {
                 Device.BeginInvokeOnMainThread(() => IsLoading = true);
-                await _contractsProvider.RefreshAsync(force: true, cancellationToken: CancellationToken.None, retried: false);
-                await _activationsProvider.RefreshAsync(force: true, cancellationToken: CancellationToken.None, retried: false);
-                await _parkingActivationsProvider.RefreshAsync(force: true, cancellationToken: CancellationToken.None, retried: false);
-                await _bikeRentalTicketActivationsProvider.RefreshAsync(cancellationToken: CancellationToken.None, retried: false);
+                await _contractsProvider.RefreshAsync(force: true, cancellationToken: CancellationToken.None, silently: false);
+                await _activationsProvider.RefreshAsync(force: true, cancellationToken: CancellationToken.None, silently: false);
+                await _parkingActivationsProvider.RefreshAsync(force: true, cancellationToken: CancellationToken.None, silently: false);
+                await _bikeRentalTicketActivationsProvider.RefreshAsync(cancellationToken: CancellationToken.None, silently: false);
                 await _customerProfileService.RefreshAsync(force: true, cancellationToken: CancellationToken.None);
 
                 GetContracts();

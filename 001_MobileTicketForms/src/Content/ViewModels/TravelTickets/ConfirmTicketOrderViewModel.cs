@@ -9,7 +9,6 @@ using System.Windows.Input;
 using MobileTicket.Forms.Annotations;
 using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.Content.Views.TravelTickets;
-using MobileTicket.Forms.Helpers;
 using MobileTicket.Forms.Infrastructure.Cancellation;
 using MobileTicket.Forms.Localisation;
 using MobileTicket.Forms.Services;

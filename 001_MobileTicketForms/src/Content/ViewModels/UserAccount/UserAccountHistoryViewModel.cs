@@ -77,7 +77,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
 
             // Reloads from the first page whenever a contract is created, so a new purchase shows
             // up without a manual refresh.
-            MessagingCenter.Subscribe<Application>(this, AppMessage.ContractCreated, sender => Load());
+            MessagingCenter.Subscribe<Xamarin.Forms.Application>(this, AppMessage.ContractCreated, sender => Load());
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -206,7 +206,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
         private async  void SaveOrShareFile(string fileName, string shareTitle, byte[] data, string mimeType)
         {
             string tempFilePath = Path.Combine(FileSystem.CacheDirectory, fileName);
-            File.WriteAllBytes(tempFilePath, data);
+            System.IO.File.WriteAllBytes(tempFilePath, data);
 
             // OpenReadOnly, the sharing API not available on Android
             // (https://github.com/xamarin/Essentials/issues/722)
@@ -216,7 +216,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
                     string permanentStorageFilePath = Path.Combine(FileSystem.AppDataDirectory, fileName);
                 // On Android the file is written again under app data and opened read-only instead
                 // of shared; the cache copy is then left unused.
-                File.WriteAllBytes(permanentStorageFilePath, data);
+                System.IO.File.WriteAllBytes(permanentStorageFilePath, data);
                 ReadOnlyFile file = new ReadOnlyFile(permanentStorageFilePath, mimeType);
                 await Launcher.OpenAsync(new OpenFileRequest(shareTitle, file));
             }

@@ -1,8 +1,4 @@
-using MobileTicket.Forms.Content.Factory;
 using MobileTicket.Forms.Content.ViewModels.ETickets;
-using MobileTicket.Forms.Extensions;
-using Braverix.MTicket.Forms.Content.Models;
-using Braverix.MTicket.Shared.BLL.Dtos.ProductTaqeem;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,5 @@
 using MobileTicket.Forms.Content.ViewModels.ETickets;
 
-using Braverix.MTicket.Shared.Services.DataManager.DataObjects.Clients;
-using Braverix.MTicket.Shared.Services.DataManager.DataObjects.Tickets;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

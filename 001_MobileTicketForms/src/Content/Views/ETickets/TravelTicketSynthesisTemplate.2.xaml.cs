@@ -1,9 +1,6 @@
 using System;
 using MobileTicket.Forms.Content.ViewModels;
-using MobileTicket.Forms.Content.Messages;
-using MobileTicket.Forms.CrossCutting.Resources;
 using Plugin.Media.Abstractions;
-using Braverix.MTicket.Domain;
 using Xamarin.Forms;
 
 namespace MobileTicket.Forms.Content.Views.ETickets

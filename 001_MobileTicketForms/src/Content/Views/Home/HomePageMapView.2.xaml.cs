@@ -12,24 +12,18 @@ namespace MobileTicket.Forms.Content.Views.Home
     using Lottie.Forms;
     using CommonServiceLocator;
     using MobileTicket.Forms.Content.Models;
-    using MobileTicket.Forms.Content.Resources.Styles;
     using MobileTicket.Forms.Content.ViewModels.HomePageMap;
-    using MobileTicket.Forms.Content.Views.BikeTickets;
     using MobileTicket.Forms.Content.Views.ETickets;
     using MobileTicket.Forms.Content.Views.ParkingTickets;
-    using MobileTicket.Forms.Content.Views.TransportTickets;
-    using MobileTicket.Forms.Helpers;
     using MobileTicket.Forms.Localisation;
-    using MobileTicket.Forms.Resources.Helpers;
     using MobileTicket.Forms.Services;
     using Xamarin.Essentials;
     using Microsoft.AppCenter.Analytics;
-    using MobileTicket.Forms.Services.PopUpService;
     using NetTopologySuite.Geometries;
+    using Position = Xamarin.Forms.GoogleMaps.Position;
     using Microsoft.AppCenter.Crashes;
     using Braverix.MTicket.Shared.Transport;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePageMapView : ContentPage
     {
         private async void BeachBikeRentalFilter_Clicked(object sender, EventArgs e)

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Xamarin.Essentials;
 using MobileTicket.Forms.Content.ViewModels.HomePageMap;
-using MobileTicket.Forms.Utils.ErrorService;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.GoogleMaps;

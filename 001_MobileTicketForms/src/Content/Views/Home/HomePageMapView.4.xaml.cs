@@ -105,7 +105,7 @@ namespace MobileTicket.Forms.Content.Views.Home
         /// the switch. A new choice therefore starts from the unselected state, and only its own
         /// filter ends up highlighted.
         /// </summary>
-        private async Task ApplySelectedFilterAsync(HomePagePinType selectedFilter)
+        private async Task SelectFilterAsync(HomePagePinType selectedFilter)
         {
             TravelFilter.BackgroundColor = Color.FromHex("#6D3E91");
             BikeRentalFilter.BackgroundColor = Color.FromHex("#ee7c11");

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CommonServiceLocator;
+using Braverix.MTicket.Shared.Itinerary;
 using MobileTicket.Forms.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -10,14 +12,13 @@ using Task = System.Threading.Tasks.Task;
 
 namespace MobileTicket.Forms.Content.Views.Home
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HomePageMapView : ContentPage
     {
         /// <summary>
         /// Asks the route service for a bike route from the user's location to the chosen point and
         /// draws it. If the service returns null, nothing is drawn and the map is left as it was.
         /// </summary>
-        public async Task MakeItineraryRouteForUserPosition(Location userLocation, Position position)
+        public async Task SetRoute(Location userLocation, Position position)
         {
             var route = await ServiceLocator.Current
                 .GetInstance<IRouteCalculationService>()
@@ -41,6 +42,24 @@ namespace MobileTicket.Forms.Content.Views.Home
                     CenterMap(route.EnvelopePosition, trip: trip);
                 });
             }
+        }
+
+        /// <summary>
+        /// Shows the whole box given by its corners, with 100 m to spare around it, and draws the
+        /// trip on top of the map when one is given.
+        /// </summary>
+        private void CenterMap(IEnumerable<Position> envelope, Polyline trip = null)
+        {
+            var southWest = envelope.First();
+            var northEast = envelope.Last();
+            var center = new Position((southWest.Latitude + northEast.Latitude) / 2, (southWest.Longitude + northEast.Longitude) / 2);
+            // Half the diagonal of the box, in metres, reaches every corner from its centre.
+            var radius = new Location(southWest.Latitude, southWest.Longitude).CalculateDistance(northEast.Latitude, northEast.Longitude, DistanceUnits.Kilometers) * 1000 / 2;
+
+            HomePageMap.MoveToRegion(MapSpan.FromCenterAndRadius(center, Distance.FromMeters(radius + 100)));
+
+            if (trip != null)
+                HomePageMap.Polylines.Add(trip);
         }
 
         // Template of the pins shown on the map

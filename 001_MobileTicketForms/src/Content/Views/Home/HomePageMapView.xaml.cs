@@ -1,7 +1,5 @@
 using MobileTicket.Forms.Content.Models;
 using MobileTicket.Forms.Content.ViewModels.HomePageMap;
-using MobileTicket.Forms.Content.Views.FormCaptcha;
-using MobileTicket.Forms.Content.Views.ProductsInContract;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,10 +12,8 @@ using Plugin.LocalNotification;
 using MobileTicket.Forms.Services;
 using Xamarin.Essentials;
 using CommonServiceLocator;
-using MobileTicket.Forms.Services.DataProvider.Contrats;
 using MobileTicket.Forms.Services.Transport;
 using MobileTicket.Forms.ExtensionMethods;
-using MobileTicket.Forms.Content.ViewModels.Menu.AdvertisingQRCode;
 
 namespace MobileTicket.Forms.Content.Views.Home
 {

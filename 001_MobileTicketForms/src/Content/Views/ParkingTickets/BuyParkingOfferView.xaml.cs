@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 using Braverix.MTicket.Shared.Parking;
 using MobileTicket.Forms.Content.Models;
 using MobileTicket.Forms.Services;
-using MobileTicket.Forms.Services.Impl;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using ListView = Xamarin.Forms.PlatformConfiguration.iOSSpecific.ListView;

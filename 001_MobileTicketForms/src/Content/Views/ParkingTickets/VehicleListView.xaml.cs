@@ -71,18 +71,18 @@ namespace MobileTicket.Forms.Content.Views.ParkingTickets
             var networkService = ServiceLocator.Current.GetInstance<INetworkService>();
             if (!networkService.HasInternet())
             {
-                await Application.Current.MainPage.DisplayAlert(Translations.GLOBAL_ERRORMODAL_TITLE,
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Translations.GLOBAL_ERRORMODAL_TITLE,
                     Translations.GLOBAL_ERRORMODAL_NETWORKDISCONNECTED,
                     Translations.GLOBAL_ERRORMODAL_RETURN);
 
-                await Application.Current.MainPage.Navigation.PopToRootAsync();
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PopToRootAsync();
                 // The flag is reset on both exits; an exception from the alert or navigation would
                 // leave it set and block the button until the page is recreated.
                 _isRunningRegister = false;
                 return;
             }
 
-            await Application.Current.MainPage.Navigation.PushAsync(new RegisterVehicleView(_vm.PmrOnly), true);
+            await Xamarin.Forms.Application.Current.MainPage.Navigation.PushAsync(new RegisterVehicleView(_vm.PmrOnly), true);
             _isRunningRegister = false;
         }
 
@@ -94,11 +94,11 @@ namespace MobileTicket.Forms.Content.Views.ParkingTickets
             var networkService = ServiceLocator.Current.GetInstance<INetworkService>();
             if (!networkService.HasInternet())
             {
-                await Application.Current.MainPage.DisplayAlert(Translations.GLOBAL_ERRORMODAL_TITLE,
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(Translations.GLOBAL_ERRORMODAL_TITLE,
                     Translations.GLOBAL_ERRORMODAL_NETWORKDISCONNECTED,
                     Translations.GLOBAL_ERRORMODAL_RETURN);
 
-                await Application.Current.MainPage.Navigation.PopToRootAsync();
+                await Xamarin.Forms.Application.Current.MainPage.Navigation.PopToRootAsync();
                 return;
             }
 

@@ -4,8 +4,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 using CommonServiceLocator;
 
-using MobileTicket.Forms.Content.Views.Base;
-using MobileTicket.Forms.Content.ViewModels.ViewModelBase;
 using MobileTicket.Forms.Content.ViewModels.UserAccount;
 
 namespace MobileTicket.Forms.Content.Views.UserAccount

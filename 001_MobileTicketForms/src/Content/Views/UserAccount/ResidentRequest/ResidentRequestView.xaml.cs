@@ -1,5 +1,4 @@
 using MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest;
-using MobileTicket.Forms.Style;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CommonServiceLocator;

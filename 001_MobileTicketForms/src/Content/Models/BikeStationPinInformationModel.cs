@@ -1,6 +1,6 @@
 namespace MobileTicket.Forms.Content.Models
 {
-    public class BikeRentalPinInformationModel
+    public class BikeStationPinInformationModel : HomePagePin
     {
         public string Id { get; set; }
 
@@ -8,18 +8,20 @@ namespace MobileTicket.Forms.Content.Models
 
         public int AvailableBikes { get; set; }
 
-        public int AvailableSlots { get; set; }
+        public int FreeSlots { get; set; }
+
+        public int TotalSlots { get; set; }
     }
 
     /// <summary>
     /// Base type holding only the identifier; subclasses add their own data.
     /// </summary>
-    public abstract class BikeRentalPinInformationModelBase
+    public abstract class BikeRentalPinInformationModelBase : HomePagePin
     {
         public string Id { get; set; }
     }
 
-    public class BeachBikeRentalPinInformationModel : BikeRentalPinInformationModelBase
+    public class BeachBikeStationPinInformationModel : BikeRentalPinInformationModelBase
     {
 
     }

@@ -1,0 +1,7 @@
+namespace MobileTicket.Forms.Configuration
+{
+    public interface IProvideStripePublicKey
+    {
+        string PublicKey { get; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Globalization;
+
+using MobileTicket.Forms.Content.Models;
+
+using Xamarin.Forms;
+
+namespace MobileTicket.Forms.Converters
+{
+    /// <summary>
+    /// True only for a bike rental activation; null or any other value gives false.
+    /// </summary>
+    public class BikeRentalProductActivatedModelToTrueConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is BikeRentalProductActivatedModel;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.Globalization;
+
+using Xamarin.Forms;
+
+namespace MobileTicket.Forms.Converters
+{
+    /// <summary>
+    /// True when a count is below the number given as ConverterParameter, e.g. Documents.Count with
+    /// parameter 3 allows a third document; null gives false.
+    /// </summary>
+    public class LowerThanParameterToBoolConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value != null && System.Convert.ToDecimal(value, culture) < System.Convert.ToDecimal(parameter, CultureInfo.InvariantCulture);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Globalization;
+
+using Xamarin.Forms;
+
+namespace MobileTicket.Forms.Converters
+{
+    /// <summary>
+    /// True for null, false for any value.
+    /// </summary>
+    public class NullToTrueConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value == null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotImplementedException();
+        }
+    }
+}

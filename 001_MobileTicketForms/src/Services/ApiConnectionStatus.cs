@@ -1,0 +1,9 @@
+namespace MobileTicket.Forms.Services
+{
+    public enum ApiConnectionStatus
+    {
+        Ok,
+        KO,
+        Fail
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace MobileTicket.Forms.Services.CustomerSubscriptionRequest
+{
+    public interface IParentalAuthorizationDocumentProvider
+    {
+        Task<byte[]> GetParententalAuthorizationDocumentModelPdfAsync();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Http;
+
+namespace MobileTicket.Forms.Services
+{
+    public interface INativeHttpClientHandlerProvider
+    {
+        HttpMessageHandler GetNativeHttpClientHandler();
+    }
+}

@@ -1,0 +1,9 @@
+namespace MobileTicket.Forms.Services
+{
+    public interface INetworkService
+    {
+        bool HasInternet();
+
+        void SetApiConnectionStatus(ApiConnectionStatus status);
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace MobileTicket.Forms.Services
+{
+    public interface IParkingTicketService
+    {
+        DateTimeOffset? StartBuyingProcessDate { get; }
+
+        void StartBuyingProcess();
+
+        void EndOrResetBuyingProcess();
+    }
+}

@@ -1,0 +1,7 @@
+namespace MobileTicket.Forms.Services
+{
+    public interface IProvideOsVersion
+    {
+        string GetOsVersion();
+    }
+}

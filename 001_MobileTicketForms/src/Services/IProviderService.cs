@@ -1,0 +1,7 @@
+namespace MobileTicket.Forms.Services
+{
+    public interface IProviderService
+    {
+        void ClearAllLocalCaches();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace MobileTicket.Forms.Services
+{
+    public interface IRequestReviewService
+    {
+        Task<bool> ShouldDisplayRequestReview();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace MobileTicket.Forms.Services
+{
+    public interface IStreetLineService
+    {
+        List<Street> GetStreets();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using Xamarin.Forms.GoogleMaps;
+
+namespace MobileTicket.Forms.Services.Transport
+{
+    public interface ITransportLinesProvider
+    {
+        List<Polyline> GetPolylines();
+    }
+}
