@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using Backend;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using MobileTicket.Forms;
+using MobileTicket.PhoneStandIn;
+using MobileTicket.Start;
+
+namespace MobileTicket.Tests
+{
+    /// <summary>
+    /// The app started as start/ starts it, on a fresh phone, against the backend replacement on a
+    /// loopback port; commands go through the text screen as a person types them.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        private readonly StringWriter _output = new StringWriter();
+        private readonly string _deviceDir = Path.Combine(Path.GetTempPath(), "mticket-test-" + Guid.NewGuid().ToString("N"));
+
+        public AppSession()
+        {
+            Environment.SetEnvironmentVariable("MTICKET_DEVICE_DIR", _deviceDir);
+            Server = BackendApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            Server.StartAsync().GetAwaiter().GetResult();
+            Store = Server.Services.GetRequiredService<Store>();
+            Environment.SetEnvironmentVariable("MTICKET_URI", Server.Urls.First());
+
+            Phone.Init();
+            App = new App(new StartSetup());
+            Phone.Attach(App);
+            App.SendStart();
+            Screen = new TextScreen(TextReader.Null, _output);
+            Phone.Settle(1000);
+        }
+
+        public WebApplication Server { get; }
+
+        public Store Store { get; }
+
+        public App App { get; }
+
+        public TextScreen Screen { get; }
+
+        /// <summary>Everything the text screen printed so far.</summary>
+        public string Output => _output.ToString();
+
+        /// <summary>Runs one text screen command, lets the app settle and returns the screen.</summary>
+        public string Do(string command)
+        {
+            Screen.Execute(command);
+            Phone.Settle();
+            return Screen.Render();
+        }
+
+        public void Dispose()
+        {
+            // Off the phone's main thread: its queue is not pumped while the test ends.
+            System.Threading.Tasks.Task.Run(() => Server.StopAsync()).GetAwaiter().GetResult();
+            Phone.Quit = true;
+            try
+            {
+                Directory.Delete(_deviceDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
