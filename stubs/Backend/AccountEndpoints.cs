@@ -154,8 +154,6 @@ namespace Backend
                 lock (store)
                 {
                     c.Customer().Deleted = true;
-                    foreach (var token in store.Tokens.Where(x => x.Value.CustomerId == c.Customer().Id).Select(x => x.Key).ToList())
-                        store.Tokens.Remove(token);
                     return Results.NoContent();
                 }
             });

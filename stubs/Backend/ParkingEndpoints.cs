@@ -106,7 +106,8 @@ namespace Backend
                 }
             });
 
-            // The offer again for the end date asked.
+            // The offer again for the end date asked, priced as asked: the app itself replaces a stay
+            // that costs less than the offer's MinimalOfferAmount by the minimal offer.
             api.MapPost("parking-offers/updated", async (HttpContext c) =>
             {
                 var request = await c.Body<CalculateOfferRequest>();
@@ -152,8 +153,9 @@ namespace Backend
                 }
             });
 
-            // Checks the amount against the zone's price for the duration, pays, then makes the
-            // ticket or lengthens the running one the offer follows.
+            // Checks the amount against the zone's price for the duration (a new paid stay lasts at
+            // least the zone's minimum; a free one may be shorter), pays, then makes the ticket or
+            // lengthens the running one the offer follows.
             api.MapPost("business-transaction-parking-requests", async (HttpContext c) =>
             {
                 var request = await c.Body<ParkingTransactionRequest>();
@@ -175,7 +177,7 @@ namespace Backend
                     var expected = hourly ? zone.Price(duration.TotalMinutes, payload.FreeMinutes) : (double)product.Price;
                     if (!hourly && !zone.ContractProductIds.Contains(product.Id))
                         return Http.Error("This offer is not sold here.");
-                    if (duration.TotalMinutes < (ticket == null ? zone.MinMinutes - 0.5 : 1) || start + duration > (ticket?.StartValidity ?? start).AddMinutes(zone.MaxMinutes + 0.5))
+                    if (duration.TotalMinutes < (ticket == null && expected > 0 ? zone.MinMinutes - 0.5 : 1) || start + duration > (ticket?.StartValidity ?? start).AddMinutes(zone.MaxMinutes + 0.5))
                         return Http.Error("This duration is not allowed here.");
                     if (Math.Abs(expected - (double)request.Amount) > 0.005)
                         return Http.Error("The price has changed, please try again.");
@@ -201,7 +203,7 @@ namespace Backend
 
         private static Offer HourlyOffer(Store store, ZoneSeed zone, Asset asset, string plate, DateTimeOffset start, DateTimeOffset max, double minutes, double freeMinutes, string culture)
         {
-            minutes = Math.Round(Math.Min(Math.Max(minutes, zone.MinMinutes), Math.Max((max - start).TotalMinutes, 1)));
+            minutes = Math.Min(Math.Max(minutes, 1), Math.Max((max - start).TotalMinutes, 1));
             var product = store.Product(zone.HourlyProductId);
             return new Offer(zone.Price(zone.MinMinutes, freeMinutes))
             {

@@ -105,16 +105,7 @@ namespace Backend
                     var refused = Charge(store, me, request, lines.Sum(x => Math.Round(x.Product.Price, 2) * x.Operation.Quantity), false);
                     if (refused != null)
                         return refused;
-                    var contracts = lines.Select(x => new UserContractInformation
-                    {
-                        Id = store.NextId(),
-                        ProductId = x.Product.Id,
-                        State = "New",
-                        EndDate = now.AddYears(1),
-                        IsMultiActivatable = x.Product.MultiActivatable,
-                        RemainingActivationCount = x.Product.Trips * x.Operation.Quantity
-                    }).ToList();
-                    me.Contracts.AddRange(contracts);
+                    var contracts = lines.Select(x => store.NewContract(me, x.Product, x.Operation.Quantity)).ToList();
                     return Http.Json(Record(store, me, contracts.Last().Id, lines.Select(x =>
                         (x.Product, Math.Round(x.Product.Price, 2) * x.Operation.Quantity, $"{x.Operation.Quantity} x {x.Product.NameIn(c.Culture())}")).ToArray()));
                 }
@@ -285,9 +276,9 @@ namespace Backend
                 .Concat(transaction.Lines)
                 .Append($"Total: {transaction.Operations.Sum(x => x.Amount):0.00} EUR");
 
-        /// <summary>Each started hour at the hourly product's price.</summary>
+        /// <summary>Each started hour after the first two free ones (as the app's order page says) at the hourly product's price.</summary>
         private static decimal BikeAmount(Store store, Bike bike) =>
-            (decimal)Math.Ceiling((DateTimeOffset.UtcNow - bike.StartDate).TotalHours) * store.Products.Products.First(x => x.TypeId == ProductTypes.BikeRentalHour).Price;
+            (decimal)Math.Max(0, Math.Ceiling((DateTimeOffset.UtcNow - bike.StartDate).TotalHours) - 2) * store.Products.Products.First(x => x.TypeId == ProductTypes.BikeRentalHour).Price;
 
         private static IResult CardError(int status, string code, string message) => Http.Json(new { code, message }, status);
 

@@ -42,8 +42,11 @@ namespace Backend
                 lock (store)
                 {
                     if (token == null || !store.Tokens.TryGetValue(token, out var entry) || entry.ExpiresAt < DateTimeOffset.UtcNow
-                        || !store.Customers.TryGetValue(entry.CustomerId, out var customer) || customer.Deleted)
+                        || !store.Customers.TryGetValue(entry.CustomerId, out var customer))
                         return Results.Unauthorized();
+                    // A removed account's tokens (e.g. on its other phones) are refused with 403.
+                    if (customer.Deleted)
+                        return Results.StatusCode(403);
                     context.HttpContext.Items[typeof(Customer)] = customer;
                 }
                 return await next(context);

@@ -51,6 +51,8 @@ namespace Backend
         /// <summary>CA key pair made at start; it signs the BLE certificates given at sign-in.</summary>
         public KeyPair Ca { get; } = SignatureProvider.GenerateKeyPair();
 
+        /// <summary>Whether new customers may use experimental features (bike park gate); setting MTICKET_EXPERIMENTAL=on.</summary>
+        public bool ExperimentalForNewCustomers { get; set; } = Environment.GetEnvironmentVariable("MTICKET_EXPERIMENTAL") == "on";
         public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromHours(1);
         public TimeSpan CertificateLifetime { get; set; } = TimeSpan.FromDays(365);
         public TimeSpan BarcodeLifetime { get; set; } = TimeSpan.FromMinutes(30);
@@ -86,7 +88,7 @@ namespace Backend
 
         public Customer NewCustomer()
         {
-            var customer = new Customer { Id = NextId() };
+            var customer = new Customer { Id = NextId(), AllowExperimental = ExperimentalForNewCustomers };
             Customers[customer.Id] = customer;
             return customer;
         }
@@ -105,6 +107,22 @@ namespace Backend
         }
 
         public ProductSeed Product(int id) => Products.Products.FirstOrDefault(x => x.Id == id);
+
+        /// <summary>A bought travel contract: the product's trips times the quantity, usable for a year.</summary>
+        public UserContractInformation NewContract(Customer customer, ProductSeed product, int quantity)
+        {
+            var contract = new UserContractInformation
+            {
+                Id = NextId(),
+                ProductId = product.Id,
+                State = "New",
+                EndDate = DateTimeOffset.UtcNow.AddYears(1),
+                IsMultiActivatable = product.MultiActivatable,
+                RemainingActivationCount = product.Trips * quantity
+            };
+            customer.Contracts.Add(contract);
+            return contract;
+        }
 
         /// <summary>Barcode text: activation, product, passengers, expiry, a nonce and a keyed MAC over them.</summary>
         public void NewBarcode(ProductActivationResult activation)

@@ -73,6 +73,7 @@ namespace MobileTicket.PhoneStandIn
             }
 
             SynchronizationContext.SetSynchronizationContext(new MainThreadContext());
+            Gate.PutInRange();
             if (_platform != null)
             {
                 return;
@@ -212,6 +213,11 @@ namespace MobileTicket.PhoneStandIn
             if (element is VisualElement visual)
             {
                 visual.IsPlatformEnabled = true;
+            }
+
+            if (element is WebView web)
+            {
+                WebPage.Of(web);
             }
 
             if (element is Page page)

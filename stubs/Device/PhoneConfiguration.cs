@@ -1,5 +1,6 @@
 // Stands in for 004's AndroidConfiguration: the backend address comes from the setting MTICKET_URI
-// (default http://127.0.0.1:5080, the backend replacement), the version from the app's assembly;
+// (default http://127.0.0.1:5080, the backend replacement), the address search from MTICKET_ADDRESS_URI
+// (default the backend replacement's /search/), the version from the app's assembly;
 // the keys are the same placeholders as on Android, no real key of any service.
 using System;
 
@@ -23,5 +24,7 @@ namespace MobileTicket.PhoneStandIn
         public string ClientId { get; } = "YOUR_CLIENT_ID";
 
         public string ClientSecret { get; } = "clientSecret";
+
+        public string AddressSearchUri => Environment.GetEnvironmentVariable("MTICKET_ADDRESS_URI") is string uri && uri.Length > 0 ? uri : MTicketUri + "/search/";
     }
 }

@@ -26,8 +26,10 @@ namespace MobileTicket.PhoneStandIn
         private readonly BlockingCollection<string> _lines = new BlockingCollection<string>();
         private readonly List<(string Text, string Name, VisualElement View, Action Tap)> _targets = new List<(string, string, VisualElement, Action)>();
         private readonly List<(string Name, Action<string> Type)> _fields = new List<(string, Action<string>)>();
+        private readonly Dictionary<Action<string>, InputView> _inputs = new Dictionary<Action<string>, InputView>();
         private readonly List<Action> _items = new List<Action>();
         private readonly ConditionalWeakTable<object, View> _itemViews = new ConditionalWeakTable<object, View>();
+        private readonly ConditionalWeakTable<object, ListView> _appeared = new ConditionalWeakTable<object, ListView>();
         private readonly Dictionary<object, int> _printedCounts = new Dictionary<object, int>();
         private readonly HashSet<NotificationRequest> _notified = new HashSet<NotificationRequest>();
         private StringBuilder _text;
@@ -143,6 +145,12 @@ namespace MobileTicket.PhoneStandIn
                     _output.WriteLine("  (" + target.Text + " is disabled)");
                 }
             }
+            else if (verb == "tap" && Field(rest) is var tapped && tapped.Name?.Length > 0 && _inputs.TryGetValue(tapped.Type, out var input))
+            {
+                // A tap on an entry focuses it (again, when the app's Unfocus found no keyboard to close).
+                input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            }
             else if (verb != "show")
             {
                 _output.WriteLine("  ? " + Help);
@@ -155,6 +163,7 @@ namespace MobileTicket.PhoneStandIn
             _text = new StringBuilder();
             _targets.Clear();
             _fields.Clear();
+            _inputs.Clear();
             _items.Clear();
             var pages = Phone.Overlays.Count > 0 ? Phone.Overlays.Skip(Phone.Overlays.Count - 1).ToList() : Phone.TopPages();
             var page = pages.LastOrDefault();
@@ -212,22 +221,31 @@ namespace MobileTicket.PhoneStandIn
             switch (element)
             {
                 case Button button:
-                    AddTarget(button.Text, button.StyleId, button, button.SendClicked);
+                    AddTarget(button.Text ?? Icon(button), button.StyleId, button, button.SendClicked);
                     return;
                 case ImageButton imageButton:
                     AddTarget(Icon(imageButton), imageButton.StyleId, imageButton, imageButton.SendClicked);
                     return;
                 case View tapped when tap != null:
                     AddTarget(Texts(tapped) ?? (tapped.StyleId == null ? Icon(tapped) : null), tapped.StyleId, tapped, () => tap.SendTapped(tapped));
-                    return;
+                    // A tappable sheet holding lists or buttons of its own shows them as well.
+                    if (!HoldsControls(tapped))
+                    {
+                        return;
+                    }
+
+                    break;
                 case Label label when !string.IsNullOrWhiteSpace(label.Text ?? label.FormattedText?.ToString()):
                     _text.AppendLine("  " + (label.Text ?? label.FormattedText.ToString()));
                     return;
                 case InputView input:
-                    AddField(input.StyleId ?? input.Placeholder, input.Placeholder, $"<{input.StyleId ?? input.Placeholder}> \"{input.Text}\"", text => input.Text = text);
+                    Action<string> type = text => input.Text = text;
+                    _inputs[type] = input;
+                    AddField(input.StyleId ?? input.Placeholder, input.Placeholder, $"<{input.StyleId ?? input.Placeholder}> \"{input.Text}\"", type);
                     return;
                 case Picker picker:
-                    AddField(picker.StyleId ?? picker.Title, picker.Title, $"<{picker.StyleId ?? picker.Title}> = {picker.SelectedItem} ({string.Join(" | ", picker.Items)})",
+                    // A picker with neither name nor title is typed into as "picker".
+                    AddField(picker.StyleId ?? picker.Title ?? "picker", picker.Title, $"<{picker.StyleId ?? picker.Title ?? "picker"}> = {picker.Items.ElementAtOrDefault(picker.SelectedIndex)} ({string.Join(" | ", picker.Items)})",
                         text => picker.SelectedIndex = picker.Items.ToList().FindIndex(i => string.Equals(i, text, StringComparison.OrdinalIgnoreCase)));
                     return;
                 case Switch toggle:
@@ -236,16 +254,24 @@ namespace MobileTicket.PhoneStandIn
                 case Plugin.InputKit.Shared.Controls.CheckBox check:
                     AddTarget($"({(check.IsChecked ? "x" : " ")}) {check.Text}", check.StyleId, check, () => check.IsChecked = !check.IsChecked);
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView barcode when barcode.Matrix != null:
+                    _text.AppendLine($"  barcode: {barcode.BarcodeFormat}, {barcode.BarcodeValue.Length} characters");
+                    return;
                 case ActivityIndicator busy when busy.IsRunning:
                     _text.AppendLine("  (loading...)");
                     return;
                 case WebView web:
                     _text.AppendLine("  web page: " + ((web.Source as UrlWebViewSource)?.Url ?? "(html)"));
+                    foreach (var input in WebPage.Of(web).Fields)
+                    {
+                        AddField(input.Id ?? input.Placeholder, input.Placeholder, $"<{input.Id ?? input.Placeholder}> \"{input.Value}\"", text => input.Value = text);
+                    }
+
                     return;
                 case Map map:
                     foreach (var pin in map.Pins.Where(p => p.IsVisible).ToList())
                     {
-                        AddItem("pin: " + pin.Label, () => map.SelectedPin = pin);
+                        AddItem("pin: " + pin.Label + (pin == map.SelectedPin ? " (selected)" : ""), () => map.SelectedPin = pin);
                     }
 
                     return;
@@ -304,8 +330,71 @@ namespace MobileTicket.PhoneStandIn
                 for (var i = 0; i < groups[g].Count; i++)
                 {
                     var (group, index, cell) = (g, i, groups[g][i]);
-                    AddItem(Texts(cell), () => list.NotifyRowTapped(group, index, cell));
+                    // A row whose view takes taps itself gets the tap, as a finger on it would.
+                    var row = (cell as ViewCell)?.View;
+                    while (row is ContentView content && row.GestureRecognizers.Count == 0)
+                    {
+                        row = content.Content;
+                    }
+
+                    var rowTap = row?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                    AddItem(string.Join(" · ", new[] { Texts(cell) }.Concat(RowIcons(row)).Where(t => t != null)), () =>
+                    {
+                        if (rowTap != null)
+                        {
+                            rowTap.SendTapped(row);
+                        }
+                        else if (row is Button rowButton)
+                        {
+                            rowButton.SendClicked();
+                        }
+                        else
+                        {
+                            list.NotifyRowTapped(group, index, cell);
+                        }
+                    });
+                    RowTargets(cell, row);
+                    // A row's context actions (a long press or swipe on a phone), as targets "<text> <item number>".
+                    foreach (var action in cell.HasContextActions ? cell.ContextActions.ToList() : new List<MenuItem>())
+                    {
+                        AddTarget($"{action.Text} {_items.Count}", null, list, ((IMenuItemController)action).Activate);
+                    }
+
+                    // A printed row has come into view: the list hears it once, as when scrolled to on a phone.
+                    if (!_appeared.TryGetValue(cell.BindingContext ?? cell, out _))
+                    {
+                        _appeared.Add(cell.BindingContext ?? cell, list);
+                        list.SendCellAppearing(cell);
+                    }
                 }
+            }
+        }
+
+        /// <summary>The names of the app's icons shown in a row that take no taps (e.g. the kind of a purchase).</summary>
+        private static IEnumerable<string> RowIcons(Element element) =>
+            element == null || (element is VisualElement visual && !visual.IsVisible) ? Enumerable.Empty<string>()
+            : element is MobileTicket.Forms.Images.IconView icon ? (icon.GestureRecognizers.Count == 0 ? new[] { Icon(icon) } : Enumerable.Empty<string>())
+            : ((IElementController)element).LogicalChildren.SelectMany(RowIcons);
+
+        /// <summary>Views inside a list row that take taps of their own, as targets "<icon or text> <item number>".</summary>
+        private void RowTargets(Element element, View row)
+        {
+            var tap = (element as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return;
+            }
+
+            if (tap != null && element != row)
+            {
+                var view = (View)element;
+                AddTarget($"{Icon(view) ?? Texts(view)} {_items.Count}", null, view, () => tap.SendTapped(view));
+                return;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                RowTargets(child, row);
             }
         }
 
@@ -351,6 +440,9 @@ namespace MobileTicket.PhoneStandIn
             return joined.Length == 0 ? null : joined;
         }
 
+        private static bool HoldsControls(Element element) =>
+            ((IElementController)element).LogicalChildren.Any(c => !(c is VisualElement v && !v.IsVisible) && (c is ListView || c is Button || HoldsControls(c)));
+
         private void PrintNew(string prefix, List<string> notices)
         {
             _printedCounts.TryGetValue(notices, out var printed);
@@ -366,6 +458,8 @@ namespace MobileTicket.PhoneStandIn
         private static string Icon(Element element) =>
             element is Image image ? Path.GetFileNameWithoutExtension((image.Source as FileImageSource)?.File)
             : element is ImageButton button ? Path.GetFileNameWithoutExtension((button.Source as FileImageSource)?.File)
+            : element is Button iconButton ? Path.GetFileNameWithoutExtension((iconButton.ImageSource as FileImageSource)?.File)
+            : element is MobileTicket.Forms.Images.IconView iconView ? Path.GetFileNameWithoutExtension(iconView.Source)
             : ((IElementController)element).LogicalChildren.Select(Icon).FirstOrDefault(i => i != null);
 
         private static string Buttons(params string[] names) => string.Join(" ", names.Where(n => n != null).Select(n => $"[{n}]"));

@@ -15,7 +15,8 @@ namespace Plugin.BLE
 {
     public static class CrossBluetoothLE
     {
-        public static IBluetoothLE Current { get; } = new SimulatedBluetoothLE();
+        /// <summary>The phone's Bluetooth; the phone stand-in gives each fresh phone its own.</summary>
+        public static IBluetoothLE Current { get; set; } = new SimulatedBluetoothLE();
     }
 
     public class SimulatedBluetoothLE : IBluetoothLE

@@ -27,6 +27,8 @@ namespace MobileTicket.Tests
             Store = Server.Services.GetRequiredService<Store>();
             Environment.SetEnvironmentVariable("MTICKET_URI", Server.Urls.First());
 
+            // The view models of earlier sessions unsubscribe from MessagingCenter in their finalizers.
+//GCTMP
             Phone.Init();
             App = new App(new StartSetup());
             Phone.Attach(App);
@@ -59,6 +61,16 @@ namespace MobileTicket.Tests
             // Off the phone's main thread: its queue is not pumped while the test ends.
             System.Threading.Tasks.Task.Run(() => Server.StopAsync()).GetAwaiter().GetResult();
             Phone.Quit = true;
+            // The home strip's tickets tick every second through the main queue; stopped so that
+            // the next session's phone can go quiet.
+            if (App.MainPage?.Navigation.NavigationStack.FirstOrDefault()?.BindingContext is MobileTicket.Forms.Content.ViewModels.HomePageMap.HomePageMapViewModel home)
+            {
+                foreach (var ticket in home.CurrentActivations)
+                {
+                    ticket.Dispose();
+                }
+            }
+
             try
             {
                 Directory.Delete(_deviceDir, true);

@@ -10,5 +10,10 @@ namespace MobileTicket.Forms.Configuration
         string ClientId { get; }
 
         string ClientSecret { get; }
+
+        /// <summary>
+        /// Base address of the address search service of the resident form, with a trailing slash.
+        /// </summary>
+        string AddressSearchUri { get; }
     }
 }

@@ -26,8 +26,9 @@ namespace MobileTicket.Forms.Converters
                 // Only the first entry is checked; an empty array yields default(DateTime), which
                 // lies in the past and so gives the no-time text.
                 var dtParisNextStopTime = stops.FirstOrDefault();
-                // Rounded up, so 30 seconds away counts as 1 minute.
-                double nextMinute = Math.Ceiling(((DateTimeOffset)TimeZoneInfo.ConvertTime(dtParisNextStopTime, tz) - parisNow).TotalMinutes);
+                // Rounded up, so 30 seconds away counts as 1 minute. Both sides are Paris clock
+                // times, whatever the phone's own time zone.
+                double nextMinute = Math.Ceiling((TimeZoneInfo.ConvertTime(dtParisNextStopTime, tz) - parisNow.DateTime).TotalMinutes);
 
                 // A departure already gone leaves the offset unset.
                 if (nextMinute >= 0)

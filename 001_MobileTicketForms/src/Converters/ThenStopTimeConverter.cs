@@ -31,7 +31,7 @@ namespace MobileTicket.Forms.Converters
                 {
                     if (i <= 2)
                     {
-                        double dtMinutesOffest = Math.Ceiling(((DateTimeOffset)TimeZoneInfo.ConvertTime(stops[i], tz) - parisNow).TotalMinutes);
+                        double dtMinutesOffest = Math.Ceiling((TimeZoneInfo.ConvertTime(stops[i], tz) - parisNow.DateTime).TotalMinutes);
                         // Departures due now or already gone are left out.
                         if (dtMinutesOffest > 0)
                         {

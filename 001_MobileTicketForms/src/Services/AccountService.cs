@@ -224,9 +224,10 @@ namespace MobileTicket.Forms.Services
                         // The body is expected to be a bare integer; int.Parse throws otherwise,
                         // and the catch below swallows that.
                         var customerId = int.Parse(await response.Content.ReadAsStringAsync());
-                        // When customerData is null this line throws, and the empty catch turns
-                        // that into a silent skip; the return below then dereferences the same
-                        // null.
+                        // With no record read above (e.g. after a wipe), the one the sign-in just
+                        // stored is taken, so its flags are kept.
+                        customerData ??= await SecureStorageExtensions.GetDataAsync<SecureStorageKeys.CustomerData>("MTICKET:CUSTOMER_DATA")
+                            ?? new SecureStorageKeys.CustomerData();
                         customerData.CustomerId = customerId;
 
                         await SecureStorageExtensions.SetDataAsync("MTICKET:CUSTOMER_DATA", customerData);

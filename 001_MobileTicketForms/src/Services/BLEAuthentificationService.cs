@@ -253,7 +253,7 @@ namespace MobileTicket.Forms.Services
                     // SetResult throws if the pass has already been completed, for example by a
                     // second discovery or the scan timeout; the catch below only logs that.
                     tcsOpenDoor.SetResult(true);
-                    this.BLEDeviceProximityRequirementChanged?.BeginInvoke(this, new BLEDeviceProximityRequirementChanged() { NeedToBeCloser = false }, null, null);
+                    Task.Run(() => this.BLEDeviceProximityRequirementChanged?.Invoke(this, new BLEDeviceProximityRequirementChanged() { NeedToBeCloser = false }));
                     // A null result means the network gave no answer, and only then is the BLE
                     // challenge run.
                     var result = await this._accessControlService.TryOpenDoorFromNetwork(e.Device.GetDeviceAccessId(), (uint)device.Type);
@@ -261,11 +261,11 @@ namespace MobileTicket.Forms.Services
                     {
                         if (result.Value)
                         {
-                            this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Opened }, null, null);
+                            Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Opened }));
                         }
                         else
                         {
-                            this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = "Pas de validation" }, null, null);
+                            Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = "Pas de validation" }));
                         }
                     }
                     else
@@ -275,7 +275,7 @@ namespace MobileTicket.Forms.Services
                 }
                 else
                 {
-                    this.BLEDeviceProximityRequirementChanged?.BeginInvoke(this, new BLEDeviceProximityRequirementChanged() { NeedToBeCloser = true }, null, null);
+                    Task.Run(() => this.BLEDeviceProximityRequirementChanged?.Invoke(this, new BLEDeviceProximityRequirementChanged() { NeedToBeCloser = true }));
                 }
             }
             catch (Exception ex)
@@ -422,7 +422,7 @@ namespace MobileTicket.Forms.Services
                         await _bleAdapter.StopScanningForDevicesAsync();
                     }
 
-                    this.BLEDoorOpening.BeginInvoke(this, new EventArgs(), null, null);
+                    Task.Run(() => this.BLEDoorOpening.Invoke(this, new EventArgs()));
                     await _bleAdapter.ConnectToDeviceAsync(device, new ConnectParameters(false, false), cancellationToken);
 
                     var service = await device.GetServiceAsync(BLE_SERVICE_UUID, cancellationToken);
@@ -470,7 +470,7 @@ namespace MobileTicket.Forms.Services
                         throw new BLEAccessRefusedException(string.Format(Localisation.Translations.BLEACCESSVIEW_UNABLEACCESS, openResult[0].ToString("X2")));
                     };
 
-                    this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Opened }, null, null);
+                    Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Opened }));
 
                     return true;
                 }
@@ -483,15 +483,15 @@ namespace MobileTicket.Forms.Services
             }
             catch (DeviceConnectionException)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_PROBLEMACCESSDOOR }, null, null);
+                Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_PROBLEMACCESSDOOR }));
             }
             catch (BLEAccessRefusedException ex)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }, null, null);
+                Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }));
             }
             catch (BLECertificateValidityException ex)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }, null, null);
+                Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = ex.Message }));
                 try
                 {
                     // An expired certificate is dropped, and fetching the HTTP client then obtains
@@ -508,7 +508,7 @@ namespace MobileTicket.Forms.Services
             }
             catch (Exception ex)
             {
-                this.BLEDoorStatusChanged.BeginInvoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_ERRORWHILEACCESSREQUEST }, null, null);
+                Task.Run(() => this.BLEDoorStatusChanged.Invoke(this, new BLEDoorStatusChanged() { Status = Services.BLEDoorStatusChanged.BleDoorStatus.Closed, ErrorMessage = Localisation.Translations.BLEACCESSVIEW_ERRORWHILEACCESSREQUEST }));
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
 

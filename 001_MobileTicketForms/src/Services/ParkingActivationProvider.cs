@@ -309,6 +309,7 @@ namespace MobileTicket.Forms.Services
                             (ticket.EndValidity - DateTimeOffset.UtcNow).Subtract(_notificationInformation.BeforeExpirationNotification));
 
                         parkingTicket.WillExpireNotificationId = notification.Id;
+                        _notificationService.SendNotification(notification, NotificationStatusChannel.WillExpire);
                     }
 
                     // The expiry notification is always created, even when the ticket ends within
@@ -320,6 +321,7 @@ namespace MobileTicket.Forms.Services
                         ticket.EndValidity - DateTimeOffset.UtcNow);
 
                     parkingTicket.ExpireNotificationId = notificationEnded.Id;
+                    _notificationService.SendNotification(notificationEnded, NotificationStatusChannel.Expired);
 
                     models.Add(parkingTicket);
                 }

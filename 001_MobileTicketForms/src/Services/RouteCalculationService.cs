@@ -1,3 +1,4 @@
+using System.Linq;
 using MobileTicket.Forms.Infrastructure.Http;
 using Braverix.MTicket.Shared.Itinerary;
 using Microsoft.AppCenter.Crashes;
@@ -19,6 +20,16 @@ namespace MobileTicket.Forms.Services
         public IEnumerable<CoordinatePoint> Coordinates { get; set; }
         public double Distance { get; set; }
         public TimeSpan Duration { get; set; }
+
+        /// <summary>
+        /// South-west then north-east corner of the smallest box holding every point of the
+        /// route; throws when the route has no coordinates.
+        /// </summary>
+        public IEnumerable<Xamarin.Forms.GoogleMaps.Position> EnvelopePosition => new[]
+        {
+            new Xamarin.Forms.GoogleMaps.Position(Coordinates.Min(x => x.Latitude), Coordinates.Min(x => x.Longitude)),
+            new Xamarin.Forms.GoogleMaps.Position(Coordinates.Max(x => x.Latitude), Coordinates.Max(x => x.Longitude))
+        };
     }
     public class CoordinatePoint
     {

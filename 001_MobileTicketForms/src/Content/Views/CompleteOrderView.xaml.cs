@@ -43,6 +43,7 @@ namespace MobileTicket.Forms.Content.Views
         {
             Title = Translations.COMPLETEORDERVIEW_TITLE;
             InitializeComponent();
+            OrderLines.ItemTemplate = CreateOrderLineTemplate();
             _vm = ServiceLocator.Current.GetInstance<CompleteOrderViewModel>();
             _vm.Navigation = Application.Current.MainPage.Navigation;
             _vm.OrderItems = new ObservableCollection<ProductOrderItem>(items);
@@ -81,6 +82,7 @@ namespace MobileTicket.Forms.Content.Views
             _vm.OrderType = ProductOrderType.ParkingContract;
             _vm.Vehicle = vehicle;
             InitializeComponent();
+            OrderLines.ItemTemplate = CreateOrderLineTemplate();
             BindingContext = _vm;
         }
 

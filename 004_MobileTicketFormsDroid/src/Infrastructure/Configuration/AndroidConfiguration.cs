@@ -20,5 +20,7 @@ namespace MobileTicket.Forms.Droid.Infrastructure.Configuration
         public string ClientId { get; } = "YOUR_CLIENT_ID";
 
         public string ClientSecret { get; } = "clientSecret";
+
+        public string AddressSearchUri { get; } = "https://api-adresse.data.gouv.fr/search/";
     }
 }

@@ -673,7 +673,7 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
 
                     // The returned pin is looked up in _pins by position, not taken from
                     // StreetParkings, so the caller gets the instance the map shows.
-                    return _pins.FirstOrDefault(x => x.Position == parking.Position);
+                    return ShowStreetParking(parking);
                 }
 
                 return null;
@@ -692,12 +692,28 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
                 {
                     AddPinsInZone(new Location(parking.Position.Latitude, parking.Position.Longitude), HomePagePinType.StreetParking);
 
-                    return _pins.FirstOrDefault(x => x.Position == parking.Position);
+                    return ShowStreetParking(parking);
                 }
 
                 return null;
             }
             else return null;
+        }
+
+        /// <summary>
+        /// AddPinsInZone shows the pins around the bay only on the main thread's next turn, so the
+        /// bay's own pin is added at once when the map does not hold it yet: the caller selects
+        /// it on the map right away.
+        /// </summary>
+        private Place ShowStreetParking(Place parking)
+        {
+            if (!_pins.Any(x => x.Position == parking.Position))
+            {
+                parking.IsVisible = true;
+                _pins.Add(parking);
+            }
+
+            return _pins.FirstOrDefault(x => x.Position == parking.Position);
         }
 
         /// <summary>
@@ -774,8 +790,10 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
                     {
                         // PMR spots are matched on label as well as position. A spot whose
                         // occupancy label changed since the last call is not found here and is
-                        // added as a fresh pin.
+                        // added as a fresh pin; the pin of its former occupancy is hidden.
                         var pin = _pins.FirstOrDefault(x => x.PinInfo.Type == HomePagePinType.ParkingPMR && x.Position == new Position(station.Position.Latitude, station.Position.Longitude) && x.Label == station.Label);
+                        foreach (var former in _pins.Where(x => x.PinInfo.Type == HomePagePinType.ParkingPMR && x.Position == station.Position && x.Label != station.Label))
+                            former.IsVisible = false;
 
                         if (pinType == HomePagePinType.ParkingPMR)
                         {

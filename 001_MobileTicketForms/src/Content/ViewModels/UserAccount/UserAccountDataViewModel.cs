@@ -102,7 +102,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
 
             RemoveAccountCommand = new Command(async () => await RemoveAccount());
             RegisterEmailCommand = new Command(async () => await Application.Current.MainPage.Navigation.PushAsync(new UserAccountDataLinkMailView(), true));
-            EnterTransferCodeCommand = new Command(async () => await Application.Current.MainPage.Navigation.PushAsync(new UserAccountDataLinkConfirmationCodeView(RegisterMailMessage), true));
+            EnterTransferCodeCommand = new Command(async () => await Application.Current.MainPage.Navigation.PushAsync(new UserAccountDataLinkConfirmationCodeView(RegisteredMail), true));
             DisplayCodeEntryButton = false;
 
             _stateMessages = new Dictionary<AccountState, string>

@@ -192,10 +192,12 @@ namespace MobileTicket.Forms.Content.Views.Home
             var main = new Essentials.Location(_oldTarget.Latitude, _oldTarget.Longitude);
             var newPosition = new Essentials.Location(e.Position.Target.Latitude, e.Position.Target.Longitude);
             // Pins are reloaded only after the camera target moves at least 0.05 km (50 m), which
-            // avoids a reload on every small pan.
-            if (newPosition.CalculateDistance(main, Essentials.DistanceUnits.Kilometers) >= 0.05)
+            // avoids a reload on every small pan, or after a zoom, which may cross the zoom 14
+            // under which no pins are shown.
+            if (newPosition.CalculateDistance(main, Essentials.DistanceUnits.Kilometers) >= 0.05 || e.Position.Zoom != _oldZoom)
             {
                 _oldTarget = e.Position.Target;
+                _oldZoom = e.Position.Zoom;
                 DisplayAssets(new Essentials.Location(_oldTarget.Latitude, _oldTarget.Longitude),
                     e.Position.Zoom);
             }
@@ -554,9 +556,9 @@ namespace MobileTicket.Forms.Content.Views.Home
                     {
                         var gpsService = (IGpsService)ServiceLocator.Current.GetInstance(typeof(IGpsService));
                         var gpsActive = await gpsService.GetGpsStatusAsync();
-                        // On Android a true GPS status ends the command here without drawing the
+                        // On Android a GPS that is off ends the command here without drawing the
                         // route.
-                        if (gpsActive) return;
+                        if (!gpsActive) return;
                     }
 
                     var userLocation = await Xamarin.Essentials.Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Best));

@@ -25,6 +25,7 @@ namespace MobileTicket.Forms.Content.Views.Home
         private HomePageMapViewModel _vm;
         private bool isFirstAppearing = true;
         private Position _oldTarget;
+        private double _oldZoom;
         private HomePagePinType displayedType;
         private DateTime LastTicketSync = DateTime.MinValue;
         private double y = 0.0;

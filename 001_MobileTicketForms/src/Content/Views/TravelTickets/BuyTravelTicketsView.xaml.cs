@@ -6,6 +6,7 @@ using Xamarin.Forms;
 
 namespace MobileTicket.Forms.Content.Views.TravelTickets
 {
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class BuyTravelTicketsView : ContentPage, IActivateOnShellChange
     {
         private bool _isRunning;

@@ -32,7 +32,7 @@ namespace MobileTicket.Forms.Content.Views.UserAccount.AddressForm
                 .GetNativeHttpClientHandler();
             httpClient = new HttpClient(httpMsgHandler)
             {
-                BaseAddress = new Uri("https://api-adresse.data.gouv.fr/search/")
+                BaseAddress = new Uri(CommonServiceLocator.ServiceLocator.Current.GetInstance<Configuration.IProvideMTicketInformation>().AddressSearchUri)
             };
 
             this.addresses = new List<AddressListItem>
