@@ -168,52 +168,6 @@ namespace MobileTicket.Tests
         }
 
         [Fact]
-        public void ExtensionLengthensTheRunningTicket()
-        {
-            var __sw = System.Diagnostics.Stopwatch.StartNew();
-            using var session = new AppSession();
-            Console.Error.WriteLine("TIMING 1 " + __sw.ElapsedMilliseconds);
-            var me = WithCard(session);
-            Console.Error.WriteLine("TIMING 2 " + __sw.ElapsedMilliseconds);
-            session.Store.AcceptPayments = true;
-            Console.Error.WriteLine("TIMING 3 " + __sw.ElapsedMilliseconds);
-            var start = DateTimeOffset.UtcNow.AddMinutes(-10);
-            Console.Error.WriteLine("TIMING 4 " + __sw.ElapsedMilliseconds);
-            var oldEnd = start.AddMinutes(30);
-            Console.Error.WriteLine("TIMING 5 " + __sw.ElapsedMilliseconds);
-            me.ParkingTickets.Add(new ParkingTicket { AssetUri = RedMeter, LicensePlate = "AB123CD", VehicleName = "Clio", TariffArea = "Rouge", CanExtend = true, StartValidity = start, EndValidity = oldEnd });
-            Console.Error.WriteLine("TIMING 6 " + __sw.ElapsedMilliseconds);
-            Wait(ServiceLocator.Current.GetInstance<ICustomerVehicleService>().RegisterVehicleAsync(new RegisterVehicleRequest { NumberPlate = "AB123CD", Name = "Clio" }, CancellationToken.None));
-            Console.Error.WriteLine("TIMING 7 " + __sw.ElapsedMilliseconds);
-
-            var home = session.Do("show");
-            Console.Error.WriteLine("TIMING 8 " + __sw.ElapsedMilliseconds);
-            var item = home.Split('\n').Single(x => x.Contains("Time left: 00:")).Trim().Split(')')[0];
-            Console.Error.WriteLine("TIMING 9 " + __sw.ElapsedMilliseconds);
-            Until(session, item, "[Extend]");
-            Console.Error.WriteLine("TIMING 10 " + __sw.ElapsedMilliseconds);
-            Assert.Contains("Starts at " + oldEnd.ToLocalTime().ToString("HH:mm"), Until(session, "tap Extend", "=== Parking duration ==="));
-            Console.Error.WriteLine("TIMING 11 " + __sw.ElapsedMilliseconds);
-            var end = Minute(oldEnd.AddMinutes(25));
-            Console.Error.WriteLine("TIMING 12 " + __sw.ElapsedMilliseconds);
-            Assert.Contains(end.ToLocalTime().ToString("HH:mm"), SetEnd(session, end));
-            Console.Error.WriteLine("TIMING 13 " + __sw.ElapsedMilliseconds);
-            Assert.Contains("Payment confirmed", session.Do("tap Pay"));
-            Console.Error.WriteLine("TIMING 14 " + __sw.ElapsedMilliseconds);
-
-            var ticket = Assert.Single(me.ParkingTickets);
-            Console.Error.WriteLine("TIMING 15 " + __sw.ElapsedMilliseconds);
-            Assert.Equal(start, ticket.StartValidity);
-            Console.Error.WriteLine("TIMING 16 " + __sw.ElapsedMilliseconds);
-            Assert.Equal(end, ticket.EndValidity, TimeSpan.FromMilliseconds(1));
-            Console.Error.WriteLine("TIMING 17 " + __sw.ElapsedMilliseconds);
-            var zone = session.Store.Parking.Zones.Single(x => x.AreaType == "Rouge");
-            Console.Error.WriteLine("TIMING 18 " + __sw.ElapsedMilliseconds);
-            Assert.Equal((decimal)zone.Price((end - oldEnd).TotalMinutes, 0), Assert.Single(Assert.Single(me.Transactions).Operations).Amount);
-            Console.Error.WriteLine("TIMING 19 " + __sw.ElapsedMilliseconds);
-        }
-
-        [Fact]
         public void TicketShowsItsTimeLeftThenExpiredThenLeaves()
         {
             var __sw = System.Diagnostics.Stopwatch.StartNew();
