@@ -212,7 +212,8 @@ namespace Backend
                 Name = product.NameIn(culture),
                 RemainingFreeTime = TimeSpan.FromMinutes(freeMinutes),
                 StartParkingDate = start,
-                EndParkingDate = start.AddMinutes(minutes),
+                // Whole ticks, so an end asked to the minute comes back to the minute.
+                EndParkingDate = start.AddTicks((long)Math.Round(minutes * TimeSpan.TicksPerMinute)),
                 MaxParkingDate = max,
                 Amount = zone.Price(minutes, freeMinutes),
                 FpsAmount = zone.FpsAmount,

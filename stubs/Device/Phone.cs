@@ -65,6 +65,15 @@ namespace MobileTicket.PhoneStandIn
             _shown = new List<Page>();
             Quit = false;
             _mainThread = Thread.CurrentThread;
+            // A started app has no message subscribers yet: view models of an earlier app in this
+            // process would otherwise hear this app's messages and call their own server.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static)?.Invoke(null, null);
+            // Nor network listeners (pages of an earlier app detach theirs only when collected).
+            typeof(Xamarin.Essentials.Connectivity).GetField(nameof(Xamarin.Essentials.Connectivity.ConnectivityChanged), BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
+            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (p, a) => Post(() => Dialogs.Add(a)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (p, a) => Post(() => Dialogs.Add(a)));
+            MessagingCenter.Subscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName, (p, a) => Post(() => Dialogs.Add(a)));
 
             // A phone always has a language; where the system names none, it is English.
             if (CultureInfo.CurrentUICulture.Name.Length == 0)
@@ -86,9 +95,6 @@ namespace MobileTicket.PhoneStandIn
             Assembly.Load(typeof(Xamarin.Forms.Xaml.Extensions).Assembly.GetName());
             Device.Info = new ScreenInfo();
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
-            MessagingCenter.Subscribe<Page, AlertArguments>(Subscriber, Page.AlertSignalName, (p, a) => Post(() => Dialogs.Add(a)));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(Subscriber, Page.ActionSheetSignalName, (p, a) => Post(() => Dialogs.Add(a)));
-            MessagingCenter.Subscribe<Page, PromptArguments>(Subscriber, Page.PromptSignalName, (p, a) => Post(() => Dialogs.Add(a)));
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace MobileTicket.PhoneStandIn
 {
     public class TextScreen
     {
-        public const string Help = "commands: tap <text or name> | type <name> <text> | <number> (pick an item) | back | show | help | quit";
+        public const string Help = "commands: tap <text or name> | type <name> <text> | <number> (pick an item) | back | show | resume | network on|off | help | quit";
 
         private readonly TextReader _input;
         private readonly TextWriter _output;
@@ -113,6 +113,16 @@ namespace MobileTicket.PhoneStandIn
                 {
                     _output.WriteLine("  ? answer the dialog first, or: back");
                 }
+            }
+            else if (verb == "resume")
+            {
+                // The phone brings the app back to the front after another app had it.
+                Application.Current.SendSleep();
+                Application.Current.SendResume();
+            }
+            else if (verb == "network" && (rest == "on" || rest == "off"))
+            {
+                Xamarin.Essentials.Connectivity.SetNetworkAccess(rest == "on" ? Xamarin.Essentials.NetworkAccess.Internet : Xamarin.Essentials.NetworkAccess.None);
             }
             else if (verb == "back")
             {

@@ -27,8 +27,6 @@ namespace MobileTicket.Tests
             Store = Server.Services.GetRequiredService<Store>();
             Environment.SetEnvironmentVariable("MTICKET_URI", Server.Urls.First());
 
-            // The view models of earlier sessions unsubscribe from MessagingCenter in their finalizers.
-//GCTMP
             Phone.Init();
             App = new App(new StartSetup());
             Phone.Attach(App);

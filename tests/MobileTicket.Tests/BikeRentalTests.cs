@@ -32,7 +32,9 @@ namespace MobileTicket.Tests
             var station = session.Do("1");
             Assert.Contains("7 bikes", station);
             Assert.Contains("5 free docks", station);
-            Assert.Contains("[NavigationArrow]", station);
+            Assert.Matches(@"\n  \d+ min\n", station);
+            session.Do("tap NavigationArrow");
+            Assert.Equal("map 43.6084,3.8795 Walking", Xamarin.Essentials.Map.Opened.Last());
 
             var order = session.Do("tap BikeTicketButtonOpen");
             Assert.Contains("5.00 € will be held on your card as a deposit.", order);

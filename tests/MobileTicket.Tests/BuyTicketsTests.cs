@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using Backend;
 using Braverix.MTicket.Shared.Payment;
 using CommonServiceLocator;
@@ -15,6 +14,37 @@ namespace MobileTicket.Tests
 {
     public class BuyTicketsTests
     {
+        [Fact]
+        public void BuysTwoTicketsWithANewSavedCard()
+        {
+            using var session = new AppSession();
+            session.Store.AcceptPayments = true;
+
+            session.Do("tap TravelFilter");
+            session.Do("tap TransportTicketButtonOpen");
+            session.Do("1");
+            Assert.Contains("Total: 3.20 €", session.Do("1"));
+            Assert.Contains("=== Payment card ===", session.Do("tap DoOrder"));
+            session.Do("type CustomerName Ann Smith");
+            session.Do("type number 4242 4242 4242 4242");
+            session.Do("type exp 12/30");
+            session.Do("type cvc 123");
+            session.Do("tap Remember this card");
+            session.Do("tap Save the card");
+            Phone.Settle(1000);
+            Assert.Contains("<Choose a payment card> = **** **** **** 4242 - 12/30", session.Screen.Render());
+
+            var confirmation = session.Do("tap Pay");
+
+            Assert.Contains("Payment confirmed", confirmation);
+            var me = session.Store.Customers.Values.Single();
+            var card = Assert.Single(me.Cards);
+            Assert.Equal(("Visa", "4242", 12, 2030), (card.Brand, card.Last4Digits, card.ExpiresAt.Month, card.ExpiresAt.Year));
+            var contract = Assert.Single(me.Contracts);
+            Assert.Equal((1, 2), (contract.ProductId, contract.RemainingActivationCount));
+            Assert.Equal(3.20m, Assert.Single(me.Transactions).Operations.Sum(x => x.Amount));
+        }
+
         [Fact]
         public void DeclinedPaymentIsToldAndBuysNothing()
         {

@@ -107,7 +107,10 @@ namespace MobileTicket.Tests
             var screen = session.Do("tap ParkingPmrFilter");
             Assert.Contains("1) pin: Free", screen);
             Assert.Contains("2) pin: Occupied", screen);
-            Assert.Contains("opened: map 43.6095,3.8771 Driving", TapFirstPinAndNavigate(session));
+            session.Do("1");
+            session.Do("tap NavigatePmrButtonOpen");
+            session.Screen.Show();
+            Assert.Contains("opened: map 43.6095,3.8771 Driving", session.Output);
 
             lock (session.Store)
             {
@@ -152,14 +155,6 @@ namespace MobileTicket.Tests
                 Assert.Contains("1) pin: Vert zone - meter 202 (selected)", session.Do("type StreetParkingSearchBar " + number));
                 Assert.Equal(new Xamarin.Forms.GoogleMaps.Position(meter.Latitude, meter.Longitude), map.CameraPosition.Target);
             }
-        }
-
-        private static string TapFirstPinAndNavigate(AppSession session)
-        {
-            session.Do("1");
-            session.Do("tap NavigatePmrButtonOpen");
-            session.Screen.Show();
-            return session.Output;
         }
 
         /// <summary>Dates the app's last check of the stations a day back.</summary>

@@ -36,23 +36,23 @@ namespace MobileTicket.Tests
             session.Do("tap Add a vehicle");
             session.Do("type Number plate ab-123-cd");
             session.Do("type Vehicle name Clio");
-            Assert.Contains("1) Clio · AB-123-CD", session.Do("tap Save the vehicle"));
+            Assert.Contains("1) Clio · AB-123-CD", Until(session, "tap Save the vehicle", "Clio · AB-123-CD"));
             Assert.Equal("AB123CD", Assert.Single(me.Vehicles).LicensePlate);
 
             session.Do("back");
-            session.Do("tap StreetParkingFilter");
+            Until(session, "tap StreetParkingFilter", "meter 101");
             session.Do("1");
-            session.Do("tap Pay for parking");
-            Assert.Contains("=== Parking duration ===", session.Do("1"));
+            Until(session, "tap Pay for parking", "1) Clio · AB-123-CD");
+            Assert.Contains("AB-123-CD", Until(session, "1", "=== Parking duration ==="));
             var end = Minute(DateTimeOffset.Now.AddMinutes(61));
             SetEnd(session, end);
-            Assert.Contains("*** Order:", session.Do("tap Pay"));
-            session.Do("OK");
+            Assert.Contains("*** Order:", Until(session, "tap Pay", "*** Order:"));
+            Until(session, "OK", "=== Parking duration ===");
             Assert.Empty(me.ParkingTickets);
 
             session.Store.AcceptPayments = true;
-            var checkout = session.Do("tap Confirm");
-            Assert.Contains("Payment confirmed", session.Do("tap Pay"));
+            var checkout = Until(session, "tap Confirm", "4242");
+            Assert.Contains("Payment confirmed", Until(session, "tap Pay", "Payment confirmed"));
             var ticket = Assert.Single(me.ParkingTickets);
             Assert.Equal(("AB123CD", RedMeter, true), (ticket.LicensePlate, ticket.AssetUri, ticket.CanExtend));
             Assert.InRange((ticket.EndValidity - end).TotalSeconds, 0, 10);
@@ -64,52 +64,35 @@ namespace MobileTicket.Tests
                 Assert.Contains(NotificationCenter.Current.Notifications, n => Math.Abs((n.Schedule.NotifyTime.Value - end.LocalDateTime.AddMinutes(-10)).TotalSeconds) < 5);
             }
 
-            session.Do("tap Close");
-            Assert.Contains("Time left: ", session.Do("tap Maybe later"));
+            // Leaving the confirmation may first ask for a review.
+            var home = Until(session, "tap Close", "Time left: ", "Maybe later");
+            Assert.Contains("Time left: ", home.Contains("Maybe later") ? Until(session, "tap Maybe later", "Time left: ") : home);
         }
 
         [Fact]
         public void PmrVehicleIsToldItParksFreeWhereItsBadgeContractHolds()
         {
-            var __sw = System.Diagnostics.Stopwatch.StartNew();
             using var session = new AppSession();
-            Console.Error.WriteLine("TIMING 1 " + __sw.ElapsedMilliseconds);
             var pmr = AddVehicle(session, "XY987ZZ", true);
-            Console.Error.WriteLine("TIMING 2 " + __sw.ElapsedMilliseconds);
             var plain = AddVehicle(session, "AB123CD", false);
-            Console.Error.WriteLine("TIMING 3 " + __sw.ElapsedMilliseconds);
             var vehicles = ServiceLocator.Current.GetInstance<VehicleListViewModel>();
-            Console.Error.WriteLine("TIMING 4 " + __sw.ElapsedMilliseconds);
             vehicles.AssetUri = RedMeter;
-            Console.Error.WriteLine("TIMING 5 " + __sw.ElapsedMilliseconds);
 
             var pay = vehicles.Pay(pmr);
-            Console.Error.WriteLine("TIMING 6 " + __sw.ElapsedMilliseconds);
-            Phone.Settle();
-            Console.Error.WriteLine("TIMING 7 " + __sw.ElapsedMilliseconds);
+            WaitFor(() => Phone.Dialogs.Any());
             Assert.Contains("*** Free parking:", session.Screen.Render());
-            Console.Error.WriteLine("TIMING 8 " + __sw.ElapsedMilliseconds);
             session.Do("Back");
-            Console.Error.WriteLine("TIMING 9 " + __sw.ElapsedMilliseconds);
             Wait(pay);
-            Console.Error.WriteLine("TIMING 10 " + __sw.ElapsedMilliseconds);
             Assert.DoesNotContain("Parking duration", session.Screen.Render());
-            Console.Error.WriteLine("TIMING 11 " + __sw.ElapsedMilliseconds);
 
             Wait(vehicles.Pay(plain));
-            Console.Error.WriteLine("TIMING 12 " + __sw.ElapsedMilliseconds);
             Assert.Contains("=== Parking duration ===", session.Screen.Render());
-            Console.Error.WriteLine("TIMING 13 " + __sw.ElapsedMilliseconds);
             session.Do("back");
-            Console.Error.WriteLine("TIMING 14 " + __sw.ElapsedMilliseconds);
 
             // Where the zone gives no free parking to badge holders, the offers show as for any vehicle.
             session.Store.Parking.Zones.Single(x => x.AreaType == "Rouge").PmrFree = false;
-            Console.Error.WriteLine("TIMING 15 " + __sw.ElapsedMilliseconds);
             Wait(vehicles.Pay(pmr));
-            Console.Error.WriteLine("TIMING 16 " + __sw.ElapsedMilliseconds);
             Assert.Contains("=== Parking duration ===", session.Screen.Render());
-            Console.Error.WriteLine("TIMING 17 " + __sw.ElapsedMilliseconds);
         }
 
         [Fact]
@@ -168,58 +151,59 @@ namespace MobileTicket.Tests
         }
 
         [Fact]
+        public void ExtensionLengthensTheRunningTicket()
+        {
+            using var session = new AppSession();
+            var me = WithCard(session);
+            session.Store.AcceptPayments = true;
+            var start = DateTimeOffset.UtcNow.AddMinutes(-10);
+            var oldEnd = start.AddMinutes(30);
+            me.ParkingTickets.Add(new ParkingTicket { AssetUri = RedMeter, LicensePlate = "AB123CD", VehicleName = "Clio", TariffArea = "Rouge", CanExtend = true, StartValidity = start, EndValidity = oldEnd });
+            Wait(ServiceLocator.Current.GetInstance<ICustomerVehicleService>().RegisterVehicleAsync(new RegisterVehicleRequest { NumberPlate = "AB123CD", Name = "Clio" }, CancellationToken.None));
+
+            var home = Until(session, "show", "Time left: 00:");
+            var item = home.Split('\n').Single(x => x.Contains("Time left: 00:")).Trim().Split(')')[0];
+            Until(session, item, "[Extend]");
+            Assert.Contains("Starts at " + oldEnd.ToLocalTime().ToString("HH:mm"), Until(session, "tap Extend", "=== Parking duration ==="));
+            var end = Minute(oldEnd.AddMinutes(25));
+            Assert.Contains(end.ToLocalTime().ToString("HH:mm"), SetEnd(session, end));
+            Assert.Contains("Payment confirmed", Until(session, "tap Pay", "Payment confirmed"));
+
+            var ticket = Assert.Single(me.ParkingTickets);
+            Assert.Equal(start, ticket.StartValidity);
+            Assert.Equal(end, ticket.EndValidity, TimeSpan.FromMilliseconds(1));
+            var zone = session.Store.Parking.Zones.Single(x => x.AreaType == "Rouge");
+            Assert.Equal((decimal)zone.Price((end - oldEnd).TotalMinutes, 0), Assert.Single(Assert.Single(me.Transactions).Operations).Amount);
+        }
+
+        [Fact]
         public void TicketShowsItsTimeLeftThenExpiredThenLeaves()
         {
-            var __sw = System.Diagnostics.Stopwatch.StartNew();
             using var session = new AppSession();
-            Console.Error.WriteLine("TIMING 1 " + __sw.ElapsedMilliseconds);
             var now = DateTimeOffset.UtcNow;
-            Console.Error.WriteLine("TIMING 2 " + __sw.ElapsedMilliseconds);
             var tickets = ServiceLocator.Current.GetInstance<IParkingActivationsProvider>();
-            Console.Error.WriteLine("TIMING 3 " + __sw.ElapsedMilliseconds);
             tickets.AddParkingTicket(new ParkingTicketModel { AssetUri = RedMeter, VehicleLicensePlate = "AB123CD", ParkingZone = "Rouge", StartValidity = now.AddHours(-1), EndValidity = now.AddSeconds(2) });
-            Console.Error.WriteLine("TIMING 4 " + __sw.ElapsedMilliseconds);
             tickets.AddParkingTicket(new ParkingTicketModel { AssetUri = RedMeter, VehicleLicensePlate = "XY987ZZ", ParkingZone = "Rouge", StartValidity = now, EndValidity = now.AddMinutes(75) });
-            Console.Error.WriteLine("TIMING 5 " + __sw.ElapsedMilliseconds);
             MessagingCenter.Send(Application.Current, AppMessage.ParkingTicketCreated);
-            Console.Error.WriteLine("TIMING 6 " + __sw.ElapsedMilliseconds);
 
-            var strip = session.Do("show");
-            Console.Error.WriteLine("TIMING 7 " + __sw.ElapsedMilliseconds);
+            var strip = Until(session, "show", "Time left: 01:14");
             Assert.Contains("Time left: 01:14", strip);
-            Console.Error.WriteLine("TIMING 8 " + __sw.ElapsedMilliseconds);
             Assert.Contains("Time left: 00:00", strip);
-            Console.Error.WriteLine("TIMING 9 " + __sw.ElapsedMilliseconds);
-            Pump(TimeSpan.FromSeconds(3));
-            Console.Error.WriteLine("TIMING 10 " + __sw.ElapsedMilliseconds);
-            strip = session.Screen.Render();
-            Console.Error.WriteLine("TIMING 11 " + __sw.ElapsedMilliseconds);
-            Assert.Contains("Time left: 01:14", strip);
-            Console.Error.WriteLine("TIMING 12 " + __sw.ElapsedMilliseconds);
+            WaitFor(() => (strip = session.Screen.Render()).Contains(") Expired"));
             Assert.Contains(") Expired", strip);
-            Console.Error.WriteLine("TIMING 13 " + __sw.ElapsedMilliseconds);
+            Assert.Contains("Time left: 01:14", strip);
 
             // A ticket leaves the strip 30 minutes after its end, not before.
             var left = new bool[2];
-            Console.Error.WriteLine("TIMING 14 " + __sw.ElapsedMilliseconds);
-            var recent = new ParkingProductActivatedModel(new ParkingTicketModel { StartValidity = now.AddHours(-1), EndValidity = now.AddMinutes(-29) }) { ExpirationOccured = () => left[0] = true };
-            Console.Error.WriteLine("TIMING 15 " + __sw.ElapsedMilliseconds);
-            var old = new ParkingProductActivatedModel(new ParkingTicketModel { StartValidity = now.AddHours(-1), EndValidity = now.AddMinutes(-31) }) { ExpirationOccured = () => left[1] = true };
-            Console.Error.WriteLine("TIMING 16 " + __sw.ElapsedMilliseconds);
-            Pump(TimeSpan.FromSeconds(1.5));
-            Console.Error.WriteLine("TIMING 17 " + __sw.ElapsedMilliseconds);
-            Assert.True(recent.IsExpired && old.IsExpired);
-            Console.Error.WriteLine("TIMING 18 " + __sw.ElapsedMilliseconds);
+            using var recent = new ParkingProductActivatedModel(new ParkingTicketModel { StartValidity = now.AddHours(-1), EndValidity = now.AddMinutes(-29) }) { ExpirationOccured = () => left[0] = true };
+            using var old = new ParkingProductActivatedModel(new ParkingTicketModel { StartValidity = now.AddHours(-1), EndValidity = now.AddMinutes(-31) }) { ExpirationOccured = () => left[1] = true };
+            WaitFor(() => recent.IsExpired && old.IsExpired);
             Assert.Equal(new[] { false, true }, left);
-            Console.Error.WriteLine("TIMING 19 " + __sw.ElapsedMilliseconds);
             var synthesis = ServiceLocator.Current.GetInstance<ParkingTicketSynthesisViewModel>();
-            Console.Error.WriteLine("TIMING 20 " + __sw.ElapsedMilliseconds);
             synthesis.Activation = recent;
-            Console.Error.WriteLine("TIMING 21 " + __sw.ElapsedMilliseconds);
             Assert.True(synthesis.IsExpired);
-            Console.Error.WriteLine("TIMING 22 " + __sw.ElapsedMilliseconds);
             Assert.InRange(synthesis.ExpiredSince.TotalMinutes, 29, 30);
-            Console.Error.WriteLine("TIMING 23 " + __sw.ElapsedMilliseconds);
+            synthesis.Clean();
         }
 
         private static Customer WithCard(AppSession session)
@@ -265,7 +249,7 @@ namespace MobileTicket.Tests
             session.Do("type picker " + (local.Date == DateTime.Today ? "Today" : "Tomorrow"));
             session.Do("type EntryHour " + local.ToString("HH"));
             session.Do("type EntryMinutes " + local.ToString("mm"));
-            return session.Do("tap Confirm");
+            return Until(session, "tap Confirm", "4242");
         }
 
         private static DateTimeOffset Minute(DateTimeOffset time) => time.AddTicks(-(time.Ticks % TimeSpan.TicksPerMinute));
@@ -273,36 +257,30 @@ namespace MobileTicket.Tests
         /// <summary>Runs the main thread until the task is done.</summary>
         private static void Wait(Task task)
         {
-            var watch = Stopwatch.StartNew();
-            while (!task.IsCompleted && watch.ElapsedMilliseconds < 10000)
-            {
-                Phone.RunOne(10);
-            }
-
+            WaitFor(() => task.IsCompleted);
             Phone.Settle();
             task.GetAwaiter().GetResult();
         }
 
-        private static void Pump(TimeSpan time)
+        /// <summary>Runs the main thread until the condition holds (at most 10 s).</summary>
+        private static void WaitFor(Func<bool> done)
         {
             var watch = Stopwatch.StartNew();
-            while (watch.Elapsed < time)
+            while (!done() && watch.ElapsedMilliseconds < 10000)
             {
                 Phone.RunOne(10);
             }
         }
 
-        /// <summary>A command on a screen that never settles (an animation runs): runs until the text shows.</summary>
-        private static string Until(AppSession session, string command, string text)
+        /// <summary>
+        /// Runs a command and the main thread until the screen shows one of the texts (answers come
+        /// from the server, and some screens never go quiet while an animation runs).
+        /// </summary>
+        private static string Until(AppSession session, string command, params string[] texts)
         {
             session.Screen.Execute(command);
-            var watch = Stopwatch.StartNew();
-            string screen;
-            while (!(screen = session.Screen.Render()).Contains(text) && watch.ElapsedMilliseconds < 5000)
-            {
-                Phone.RunOne(10);
-            }
-
+            string screen = null;
+            WaitFor(() => texts.Any((screen = session.Screen.Render()).Contains));
             return screen;
         }
     }

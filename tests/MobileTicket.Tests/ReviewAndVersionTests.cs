@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -80,6 +81,60 @@ namespace MobileTicket.Tests
             Assert.True(AskedAfter(gap + TimeSpan.FromMinutes(1)));
             data.RequestReview = false;
             Assert.False(AskedAfter(gap + TimeSpan.FromMinutes(1)));
+        }
+
+        [Fact]
+        public void EachUpdateLevelPromptsAsItShould()
+        {
+            using var session = new AppSession();
+            var provider = ServiceLocator.Current.GetInstance<IProvideAppVersionUpdateStatus>();
+
+            // Sets the server's answer, runs what starts the check, and gives the alert it raised.
+            AlertArguments Check(ApplicationUpdatePriority priority, DateTimeOffset? deadline, string command)
+            {
+                session.Store.Access.AppVersions = new List<VersionRule> { new VersionRule { Below = new Version(1, 0, 1), Priority = priority, Deadline = deadline } };
+                Phone.Notices.Clear();
+                var check = command == null ? Task.Run(() => provider.CheckForUpdates()) : Task.CompletedTask;
+                if (command != null)
+                {
+                    session.Do(command);
+                }
+
+                var watch = Stopwatch.StartNew();
+                while (!Phone.Dialogs.OfType<AlertArguments>().Any() && !(check.IsCompleted && command == null) && watch.ElapsedMilliseconds < 10000)
+                {
+                    Phone.RunOne(10);
+                }
+
+                Phone.Settle();
+                return Phone.Dialogs.OfType<AlertArguments>().SingleOrDefault();
+            }
+
+            // Optional: nothing shown.
+            Assert.Null(Check(ApplicationUpdatePriority.Optional, null, null));
+
+            // Recommended, asked when the app comes back: declining keeps the app; accepting opens the store.
+            var alert = Check(ApplicationUpdatePriority.Recommended, null, "resume");
+            session.Do("tap " + alert.Cancel);
+            Assert.DoesNotContain(Phone.Notices, n => n.StartsWith("link: market://"));
+            alert = Check(ApplicationUpdatePriority.Recommended, null, null);
+            session.Do("tap " + alert.Accept);
+            Assert.Contains(Phone.Notices, n => n.StartsWith("link: market://"));
+
+            // Mandatory by a date, asked when the network returns: warns with the calendar days left, and the app stays open.
+            session.Do("network off");
+            alert = Check(ApplicationUpdatePriority.Mandatory, DateTimeOffset.Now.Date.AddDays(5).AddHours(12), "network on");
+            Assert.Contains("5", alert.Message);
+            session.Do("tap " + alert.Cancel);
+            Assert.False(Phone.Quit);
+
+            // Mandatory now (a passed date): one button, then the store and the app closes.
+            alert = Check(ApplicationUpdatePriority.Mandatory, DateTimeOffset.Now.AddDays(-1), null);
+            Assert.Null(alert.Accept);
+            session.Do("tap " + alert.Cancel);
+            Phone.Settle();
+            Assert.Contains(Phone.Notices, n => n.StartsWith("link: market://"));
+            Assert.True(Phone.Quit);
         }
     }
 }

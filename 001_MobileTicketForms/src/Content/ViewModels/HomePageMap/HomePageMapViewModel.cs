@@ -411,6 +411,8 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
                         if (oldParkingTicket != null)
                         {
                             CurrentActivations.Remove(oldParkingTicket);
+                            // Its one-second refresh timer goes with it.
+                            oldParkingTicket.Dispose();
                         }
 
                         parkingTicket.ExpirationOccured = () =>
@@ -445,6 +447,8 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
                     if (oldBikeRentalTicket != null)
                     {
                         CurrentActivations.Remove(oldBikeRentalTicket);
+                        // Its one-second refresh timer goes with it.
+                        oldBikeRentalTicket.Dispose();
                     }
 
                     bikeRentalTicketActivation.ExpirationOccured = () =>
