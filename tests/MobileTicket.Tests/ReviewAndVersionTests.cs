@@ -4,15 +4,18 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Backend;
 using Braverix.MTicket.Shared.AppVersion;
 using Braverix.MTicket.Shared.RequestReview;
 using CommonServiceLocator;
 using MobileTicket.Forms;
 using MobileTicket.Forms.Configuration;
+using MobileTicket.Forms.Content.ViewModels.RequestReview;
 using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Services;
 using MobileTicket.PhoneStandIn;
+using Plugin.StoreReview;
 using Xamarin.Forms.Internals;
 using Xunit;
 
@@ -81,6 +84,41 @@ namespace MobileTicket.Tests
             Assert.True(AskedAfter(gap + TimeSpan.FromMinutes(1)));
             data.RequestReview = false;
             Assert.False(AskedAfter(gap + TimeSpan.FromMinutes(1)));
+        }
+
+        [Fact]
+        public void EachReviewChoiceIsRecordedAsItShould()
+        {
+            using var session = new AppSession();
+            var me = session.Store.Customers.Values.Single();
+            var store = (StoreReviewImplementation)CrossStoreReview.Current;
+            var asked = store.Requests.Count;
+
+            SecureStorageKeys.CustomerData Choose(Func<RequestReviewViewModel, ICommand> choice)
+            {
+                var page = new RequestReviewViewModel();
+                Phone.Settle();
+                choice(page).Execute(null);
+                Phone.Settle();
+                return "MTICKET:CUSTOMER_DATA".GetDataAsync<SecureStorageKeys.CustomerData>().Result;
+            }
+
+            // Maybe later only stamps the date: nothing is sent and the app asks again after the delay.
+            var data = Choose(x => x.MaybeLaterCommand);
+            Assert.True(data.RequestReview);
+            Assert.NotNull(data.LastRequestReview);
+            Assert.Empty(me.Reviews);
+
+            // Satisfied is told to the server and asks the store for a review.
+            data = Choose(x => x.SatisfiedCommand);
+            Assert.False(data.RequestReview);
+            Assert.Equal(RequestReviewType.Positive, Assert.Single(me.Reviews).Type);
+            Assert.Equal(asked + 1, store.Requests.Count);
+
+            // Hide forever is told to the server.
+            Assert.False(Choose(x => x.HideForeverCommand).RequestReview);
+            Assert.Equal(RequestReviewType.HideForever, me.Reviews.Last().Type);
+            Assert.Equal(asked + 1, store.Requests.Count);
         }
 
         [Fact]
