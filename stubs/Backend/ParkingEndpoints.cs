@@ -112,14 +112,7 @@ namespace Backend
             {
                 var request = await c.Body<CalculateOfferRequest>();
                 var payload = Payload(request?.FlowbirdOfferJson);
-                lock (store)
-                {
-                    var asset = store.Parking.Assets.FirstOrDefault(x => x.ExternalId == payload?.AssetUri);
-                    if (asset == null)
-                        return Http.Error("Unknown offer.");
-                    var zone = Zone(store, asset);
-                    return Http.Json(HourlyOffer(store, zone, asset, payload.Plate, payload.Start, payload.Max, (request.EndDate - payload.Start).TotalMinutes, payload.FreeMinutes, c.Culture()));
-                }
+                return OfferAgain(store, c, payload, zone => (request.EndDate - payload.Start).TotalMinutes);
             });
 
             // The longest stay that the amount pays for.
@@ -127,15 +120,7 @@ namespace Backend
             {
                 var request = await c.Body<CalculateMinimalOfferRequest>();
                 var payload = Payload(request?.FlowbirdOfferJson);
-                lock (store)
-                {
-                    var asset = store.Parking.Assets.FirstOrDefault(x => x.ExternalId == payload?.AssetUri);
-                    if (asset == null)
-                        return Http.Error("Unknown offer.");
-                    var zone = Zone(store, asset);
-                    var minutes = payload.FreeMinutes + Math.Floor(request.MinimalAmount * 60 / zone.PricePerHour + 1e-9);
-                    return Http.Json(HourlyOffer(store, zone, asset, payload.Plate, payload.Start, payload.Max, minutes, payload.FreeMinutes, c.Culture()));
-                }
+                return OfferAgain(store, c, payload, zone => payload.FreeMinutes + Math.Floor(request.MinimalAmount * 60 / zone.PricePerHour + 1e-9));
             });
 
             // Follows the vehicle's running hourly ticket at this meter, up to the zone's longest stay.
@@ -219,6 +204,19 @@ namespace Backend
                 FpsAmount = zone.FpsAmount,
                 FlowbirdOfferJson = JsonConvert.SerializeObject(new OfferPayload { AssetUri = asset.ExternalId, Plate = plate, Start = start, Max = max, FreeMinutes = freeMinutes })
             };
+        }
+
+        /// <summary>The hourly offer whose payload the app sends back, for the stay (in minutes) that its zone gives.</summary>
+        private static IResult OfferAgain(Store store, HttpContext c, OfferPayload payload, Func<ZoneSeed, double> minutes)
+        {
+            lock (store)
+            {
+                var asset = store.Parking.Assets.FirstOrDefault(x => x.ExternalId == payload?.AssetUri);
+                if (asset == null)
+                    return Http.Error("Unknown offer.");
+                var zone = Zone(store, asset);
+                return Http.Json(HourlyOffer(store, zone, asset, payload.Plate, payload.Start, payload.Max, minutes(zone), payload.FreeMinutes, c.Culture()));
+            }
         }
 
         private static ZoneSeed Zone(Store store, Asset asset) => store.Parking.Zones.First(x => x.AreaType == asset.AreaType);

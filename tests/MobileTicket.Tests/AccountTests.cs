@@ -14,6 +14,7 @@ using MobileTicket.Forms.Infrastructure.CustomException;
 using MobileTicket.Forms.Services;
 using MobileTicket.PhoneStandIn;
 using Xunit;
+using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
@@ -229,23 +230,6 @@ namespace MobileTicket.Tests
             }
 
             Assert.Contains("The document could not be found.", session.Do("tap IconDownload 1"));
-        }
-
-        /// <summary>Waits for app code started on the phone's main thread, which runs meanwhile.</summary>
-        private static T Wait<T>(Task<T> task)
-        {
-            Wait((Task)task);
-            return task.GetAwaiter().GetResult();
-        }
-
-        private static void Wait(Task task)
-        {
-            while (!task.IsCompleted)
-            {
-                Phone.RunOne(10);
-            }
-
-            task.GetAwaiter().GetResult();
         }
     }
 }

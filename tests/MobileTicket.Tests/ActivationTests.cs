@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -173,7 +172,7 @@ namespace MobileTicket.Tests
             // The server still lists both; the app keeps the one ended 20 minutes ago, shown as expired.
             Refresh();
             Assert.Equal(new[] { recent.ActivationId }, Locate<IProvideActivations>().Get().Select(x => x.ActivationId));
-            var home = WaitFor(session, "Expired");
+            var home = session.Until("show", "Expired");
             Assert.Single(Regex.Matches(home, @"^\s*\d+\) .*Expired", RegexOptions.Multiline));
         }
 
@@ -270,18 +269,6 @@ namespace MobileTicket.Tests
             session.Screen.Execute(command);
             Phone.Settle(200, 1500);
             return session.Screen.Render();
-        }
-
-        private static string WaitFor(AppSession session, string text)
-        {
-            var clock = Stopwatch.StartNew();
-            string screen;
-            while (!(screen = session.Screen.Render()).Contains(text) && clock.Elapsed < TimeSpan.FromSeconds(5))
-            {
-                Phone.RunOne(50);
-            }
-
-            return screen;
         }
 
         private static MobileTicket.Forms.Content.ViewModels.TravelTicketSynthesisViewModel ShownTicket() =>

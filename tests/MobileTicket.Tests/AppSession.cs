@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Backend;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -54,10 +56,54 @@ namespace MobileTicket.Tests
             return Screen.Render();
         }
 
+        /// <summary>
+        /// Runs a command, then the phone's main thread until the screen shows one of the texts
+        /// (answers come from the server, and some screens never go quiet while an animation runs).
+        /// </summary>
+        public string Until(string command, params string[] texts)
+        {
+            Screen.Execute(command);
+            string screen = null;
+            RunUntil(() => texts.Any((screen = Screen.Render()).Contains));
+            return screen;
+        }
+
+        /// <summary>Runs the phone's main thread until the condition holds (at most 10 s).</summary>
+        public static void RunUntil(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 10000)
+            {
+                Phone.RunOne(10);
+            }
+        }
+
+        /// <summary>Runs the phone's main thread until the task ends; gives its result or throws its error.</summary>
+        public static T Wait<T>(Task<T> task)
+        {
+            Wait((Task)task);
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static void Wait(Task task)
+        {
+            while (!task.IsCompleted)
+            {
+                Phone.RunOne(10);
+            }
+
+            task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>Runs app code off the phone's main thread, which goes on running meanwhile.</summary>
+        public static T Run<T>(Func<Task<T>> work) => Wait(Task.Run(work));
+
+        public static void Run(Func<Task> work) => Wait(Task.Run(work));
+
         public void Dispose()
         {
             // Off the phone's main thread: its queue is not pumped while the test ends.
-            System.Threading.Tasks.Task.Run(() => Server.StopAsync()).GetAwaiter().GetResult();
+            Task.Run(() => Server.StopAsync()).GetAwaiter().GetResult();
             Phone.Quit = true;
             // The home strip's tickets tick every second through the main queue; stopped so that
             // the next session's phone can go quiet.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -17,6 +16,7 @@ using MobileTicket.Forms.Services;
 using MobileTicket.PhoneStandIn;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
@@ -182,15 +182,7 @@ namespace MobileTicket.Tests
         /// </summary>
         private static string Pick(AppSession session, string item, string shown)
         {
-            session.Screen.Execute(Regex.Match(session.Screen.Render(), @"(\d+)\) [^\n]*" + Regex.Escape(item)).Groups[1].Value);
-            var clock = Stopwatch.StartNew();
-            string screen;
-            while (!(screen = session.Screen.Render()).Contains(shown) && clock.Elapsed < TimeSpan.FromSeconds(5))
-            {
-                Phone.RunOne(10);
-            }
-
-            return screen;
+            return session.Until(Regex.Match(session.Screen.Render(), @"(\d+)\) [^\n]*" + Regex.Escape(item)).Groups[1].Value, shown);
         }
 
         /// <summary>A card saved as the card form saves it: a token from the card processor, then the app's PaymentService.</summary>
@@ -211,18 +203,6 @@ namespace MobileTicket.Tests
                 await ServiceLocator.Current.GetInstance<IPaymentService>().RegisterCardFromTokenAsync(token, "Ann Test");
                 return token;
             });
-        }
-
-        /// <summary>Runs app code off the phone's main thread, which goes on running meanwhile.</summary>
-        private static T Run<T>(Func<Task<T>> work)
-        {
-            var task = Task.Run(work);
-            while (!task.IsCompleted)
-            {
-                Phone.RunOne(10);
-            }
-
-            return task.GetAwaiter().GetResult();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,6 +12,7 @@ using MobileTicket.Forms.Services;
 using MobileTicket.PhoneStandIn;
 using Plugin.BLE;
 using Xunit;
+using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
@@ -28,11 +28,11 @@ namespace MobileTicket.Tests
             using var session = new AppSession();
             var gate = PutInRange(BleAccessDeviceType.ParkAndRide, 3);
 
-            Assert.Contains("The door is open", Until(session, "tap ParkAndRideFilter", s => s.Contains("The door is open")));
+            Assert.Contains("The door is open", session.Until("tap ParkAndRideFilter", "The door is open"));
 
             Assert.Equal(1, gate.Openings);
             Assert.Equal(0, session.Store.Access.Gates.Single(x => x.Type == 2 && x.Id == 3).Openings);
-            Assert.Contains("=== HomePageMapView ===", Until(session, "show", s => s.Contains("HomePageMapView")));
+            Assert.Contains("=== HomePageMapView ===", session.Until("show", "HomePageMapView"));
         }
 
         [Fact]
@@ -105,7 +105,7 @@ namespace MobileTicket.Tests
 
             // A certificate valid for more than a month is kept at the next sign-in.
             ExpireToken();
-            Assert.NotNull(Pump(ServiceLocator.Current.GetInstance<IProvideHttpClient>().GetClientAsync(CancellationToken.None)));
+            Assert.NotNull(Wait(ServiceLocator.Current.GetInstance<IProvideHttpClient>().GetClientAsync(CancellationToken.None)));
             Assert.Equal(renewed.CertificateB64, Stored().CertificateB64);
         }
 
@@ -128,8 +128,8 @@ namespace MobileTicket.Tests
             service.BLEDoorOpening += began;
             try
             {
-                Assert.True(Pump(service.ScanForDoorsAsync(type)));
-                return (Pump(status.Task), opening);
+                Assert.True(Wait(service.ScanForDoorsAsync(type)));
+                return (Wait(status.Task), opening);
             }
             finally
             {
@@ -139,47 +139,16 @@ namespace MobileTicket.Tests
         }
 
         private static SecureStorageKeys.BLEAuthenticationData Stored() =>
-            Pump(SecureStorageKeys.BLEAuthenticationKey.GetDataAsync<SecureStorageKeys.BLEAuthenticationData>());
+            Wait(SecureStorageKeys.BLEAuthenticationKey.GetDataAsync<SecureStorageKeys.BLEAuthenticationData>());
 
-        private static void Store(SecureStorageKeys.BLEAuthenticationData data) => Pump(SecureStorageKeys.BLEAuthenticationKey.SetDataAsync(data));
+        private static void Store(SecureStorageKeys.BLEAuthenticationData data) => Wait(SecureStorageKeys.BLEAuthenticationKey.SetDataAsync(data));
 
         /// <summary>Makes the stored token stale, so the next call signs in again.</summary>
         private static void ExpireToken()
         {
-            var token = Pump(SecureStorageKeys.TokenApiKey.GetDataAsync<SecureStorageKeys.TokenApiData>());
+            var token = Wait(SecureStorageKeys.TokenApiKey.GetDataAsync<SecureStorageKeys.TokenApiData>());
             token.ExpiresAt = DateTime.UtcNow;
-            Pump(SecureStorageKeys.TokenApiKey.SetDataAsync(token));
-        }
-
-        /// <summary>Runs the phone's main thread until the task ends.</summary>
-        private static T Pump<T>(Task<T> task)
-        {
-            Pump((Task)task);
-            return task.GetAwaiter().GetResult();
-        }
-
-        private static void Pump(Task task)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!task.IsCompleted && watch.Elapsed < TimeSpan.FromSeconds(20))
-            {
-                Phone.RunOne(10);
-            }
-
-            task.GetAwaiter().GetResult();
-        }
-
-        /// <summary>Runs the command, then the screen once it satisfies the condition (or after 10 s).</summary>
-        private static string Until(AppSession session, string command, Func<string, bool> condition)
-        {
-            var watch = Stopwatch.StartNew();
-            var screen = session.Do(command);
-            while (!condition(screen) && watch.Elapsed < TimeSpan.FromSeconds(10))
-            {
-                screen = session.Do("show");
-            }
-
-            return screen;
+            Wait(SecureStorageKeys.TokenApiKey.SetDataAsync(token));
         }
     }
 }

@@ -15,6 +15,7 @@ using MobileTicket.PhoneStandIn;
 using Xamarin.Forms;
 using Xunit;
 using Map = Xamarin.Forms.GoogleMaps.Map;
+using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
@@ -164,23 +165,5 @@ namespace MobileTicket.Tests
             check.LastUpdatedAt = DateTime.UtcNow.AddDays(-1).AddMinutes(-1);
             await SecureStorageKeys.TRANSPORT_STATIONS_UPDATE.SetDataAsync(check);
         });
-
-        /// <summary>Runs app code off the phone's main thread, which goes on running meanwhile.</summary>
-        private static void Run(Func<Task> work) => Run(async () =>
-        {
-            await work();
-            return 0;
-        });
-
-        private static T Run<T>(Func<Task<T>> work)
-        {
-            var task = Task.Run(work);
-            while (!task.IsCompleted)
-            {
-                Phone.RunOne(10);
-            }
-
-            return task.GetAwaiter().GetResult();
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
@@ -18,6 +17,7 @@ using MobileTicket.PhoneStandIn;
 using Plugin.LocalNotification;
 using Xamarin.Forms;
 using Xunit;
+using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
@@ -36,23 +36,23 @@ namespace MobileTicket.Tests
             session.Do("tap Add a vehicle");
             session.Do("type Number plate ab-123-cd");
             session.Do("type Vehicle name Clio");
-            Assert.Contains("1) Clio · AB-123-CD", Until(session, "tap Save the vehicle", "Clio · AB-123-CD"));
+            Assert.Contains("1) Clio · AB-123-CD", session.Until("tap Save the vehicle", "Clio · AB-123-CD"));
             Assert.Equal("AB123CD", Assert.Single(me.Vehicles).LicensePlate);
 
             session.Do("back");
-            Until(session, "tap StreetParkingFilter", "meter 101");
+            session.Until("tap StreetParkingFilter", "meter 101");
             session.Do("1");
-            Until(session, "tap Pay for parking", "1) Clio · AB-123-CD");
-            Assert.Contains("AB-123-CD", Until(session, "1", "=== Parking duration ==="));
+            session.Until("tap Pay for parking", "1) Clio · AB-123-CD");
+            Assert.Contains("AB-123-CD", session.Until("1", "=== Parking duration ==="));
             var end = Minute(DateTimeOffset.Now.AddMinutes(61));
             SetEnd(session, end);
-            Assert.Contains("*** Order:", Until(session, "tap Pay", "*** Order:"));
-            Until(session, "OK", "=== Parking duration ===");
+            Assert.Contains("*** Order:", session.Until("tap Pay", "*** Order:"));
+            session.Until("OK", "=== Parking duration ===");
             Assert.Empty(me.ParkingTickets);
 
             session.Store.AcceptPayments = true;
-            var checkout = Until(session, "tap Confirm", "4242");
-            Assert.Contains("Payment confirmed", Until(session, "tap Pay", "Payment confirmed"));
+            var checkout = session.Until("tap Confirm", "4242");
+            Assert.Contains("Payment confirmed", session.Until("tap Pay", "Payment confirmed"));
             var ticket = Assert.Single(me.ParkingTickets);
             Assert.Equal(("AB123CD", RedMeter, true), (ticket.LicensePlate, ticket.AssetUri, ticket.CanExtend));
             Assert.InRange((ticket.EndValidity - end).TotalSeconds, 0, 10);
@@ -65,8 +65,8 @@ namespace MobileTicket.Tests
             }
 
             // Leaving the confirmation may first ask for a review.
-            var home = Until(session, "tap Close", "Time left: ", "Maybe later");
-            Assert.Contains("Time left: ", home.Contains("Maybe later") ? Until(session, "tap Maybe later", "Time left: ") : home);
+            var home = session.Until("tap Close", "Time left: ", "Maybe later");
+            Assert.Contains("Time left: ", home.Contains("Maybe later") ? session.Until("tap Maybe later", "Time left: ") : home);
         }
 
         [Fact]
@@ -79,19 +79,19 @@ namespace MobileTicket.Tests
             vehicles.AssetUri = RedMeter;
 
             var pay = vehicles.Pay(pmr);
-            WaitFor(() => Phone.Dialogs.Any());
+            RunUntil(() => Phone.Dialogs.Any());
             Assert.Contains("*** Free parking:", session.Screen.Render());
             session.Do("Back");
-            Wait(pay);
+            WaitAndSettle(pay);
             Assert.DoesNotContain("Parking duration", session.Screen.Render());
 
-            Wait(vehicles.Pay(plain));
+            WaitAndSettle(vehicles.Pay(plain));
             Assert.Contains("=== Parking duration ===", session.Screen.Render());
             session.Do("back");
 
             // Where the zone gives no free parking to badge holders, the offers show as for any vehicle.
             session.Store.Parking.Zones.Single(x => x.AreaType == "Rouge").PmrFree = false;
-            Wait(vehicles.Pay(pmr));
+            WaitAndSettle(vehicles.Pay(pmr));
             Assert.Contains("=== Parking duration ===", session.Screen.Render());
         }
 
@@ -159,15 +159,15 @@ namespace MobileTicket.Tests
             var start = DateTimeOffset.UtcNow.AddMinutes(-10);
             var oldEnd = start.AddMinutes(30);
             me.ParkingTickets.Add(new ParkingTicket { AssetUri = RedMeter, LicensePlate = "AB123CD", VehicleName = "Clio", TariffArea = "Rouge", CanExtend = true, StartValidity = start, EndValidity = oldEnd });
-            Wait(ServiceLocator.Current.GetInstance<ICustomerVehicleService>().RegisterVehicleAsync(new RegisterVehicleRequest { NumberPlate = "AB123CD", Name = "Clio" }, CancellationToken.None));
+            WaitAndSettle(ServiceLocator.Current.GetInstance<ICustomerVehicleService>().RegisterVehicleAsync(new RegisterVehicleRequest { NumberPlate = "AB123CD", Name = "Clio" }, CancellationToken.None));
 
-            var home = Until(session, "show", "Time left: 00:");
+            var home = session.Until("show", "Time left: 00:");
             var item = home.Split('\n').Single(x => x.Contains("Time left: 00:")).Trim().Split(')')[0];
-            Until(session, item, "[Extend]");
-            Assert.Contains("Starts at " + oldEnd.ToLocalTime().ToString("HH:mm"), Until(session, "tap Extend", "=== Parking duration ==="));
+            session.Until(item, "[Extend]");
+            Assert.Contains("Starts at " + oldEnd.ToLocalTime().ToString("HH:mm"), session.Until("tap Extend", "=== Parking duration ==="));
             var end = Minute(oldEnd.AddMinutes(25));
             Assert.Contains(end.ToLocalTime().ToString("HH:mm"), SetEnd(session, end));
-            Assert.Contains("Payment confirmed", Until(session, "tap Pay", "Payment confirmed"));
+            Assert.Contains("Payment confirmed", session.Until("tap Pay", "Payment confirmed"));
 
             var ticket = Assert.Single(me.ParkingTickets);
             Assert.Equal(start, ticket.StartValidity);
@@ -186,10 +186,10 @@ namespace MobileTicket.Tests
             tickets.AddParkingTicket(new ParkingTicketModel { AssetUri = RedMeter, VehicleLicensePlate = "XY987ZZ", ParkingZone = "Rouge", StartValidity = now, EndValidity = now.AddMinutes(75) });
             MessagingCenter.Send(Application.Current, AppMessage.ParkingTicketCreated);
 
-            var strip = Until(session, "show", "Time left: 01:14");
+            var strip = session.Until("show", "Time left: 01:14");
             Assert.Contains("Time left: 01:14", strip);
             Assert.Contains("Time left: 00:00", strip);
-            WaitFor(() => (strip = session.Screen.Render()).Contains(") Expired"));
+            RunUntil(() => (strip = session.Screen.Render()).Contains(") Expired"));
             Assert.Contains(") Expired", strip);
             Assert.Contains("Time left: 01:14", strip);
 
@@ -197,7 +197,7 @@ namespace MobileTicket.Tests
             var left = new bool[2];
             using var recent = new ParkingProductActivatedModel(new ParkingTicketModel { StartValidity = now.AddHours(-1), EndValidity = now.AddMinutes(-29) }) { ExpirationOccured = () => left[0] = true };
             using var old = new ParkingProductActivatedModel(new ParkingTicketModel { StartValidity = now.AddHours(-1), EndValidity = now.AddMinutes(-31) }) { ExpirationOccured = () => left[1] = true };
-            WaitFor(() => recent.IsExpired && old.IsExpired);
+            RunUntil(() => recent.IsExpired && old.IsExpired);
             Assert.Equal(new[] { false, true }, left);
             var synthesis = ServiceLocator.Current.GetInstance<ParkingTicketSynthesisViewModel>();
             synthesis.Activation = recent;
@@ -224,7 +224,7 @@ namespace MobileTicket.Tests
         private static Offer FirstOffer(AppSession session, string meter)
         {
             var profiles = ServiceLocator.Current.GetInstance<IProvideParkingOffer>().GetParkingOfferList(meter, AddVehicle(session, "AB" + session.Store.NextId() + "CD", false).Id, CancellationToken.None);
-            Wait(profiles);
+            WaitAndSettle(profiles);
             return profiles.Result.First().Offers.Single();
         }
 
@@ -238,7 +238,7 @@ namespace MobileTicket.Tests
             setter.SelectedDay = new AvailableDay { Date = local.Date };
             setter.ExpireAtHour = local.ToString("HH");
             setter.ExpireAtMinute = local.ToString("mm");
-            Wait(setter.Confirm());
+            WaitAndSettle(setter.Confirm());
             return (CompleteOrderViewModel)Phone.TopPages().Last().BindingContext;
         }
 
@@ -249,39 +249,16 @@ namespace MobileTicket.Tests
             session.Do("type picker " + (local.Date == DateTime.Today ? "Today" : "Tomorrow"));
             session.Do("type EntryHour " + local.ToString("HH"));
             session.Do("type EntryMinutes " + local.ToString("mm"));
-            return Until(session, "tap Confirm", "4242");
+            return session.Until("tap Confirm", "4242");
         }
 
         private static DateTimeOffset Minute(DateTimeOffset time) => time.AddTicks(-(time.Ticks % TimeSpan.TicksPerMinute));
 
-        /// <summary>Runs the main thread until the task is done.</summary>
-        private static void Wait(Task task)
+        /// <summary>Runs the main thread until the task is done, then until the phone goes quiet.</summary>
+        private static void WaitAndSettle(Task task)
         {
-            WaitFor(() => task.IsCompleted);
+            Wait(task);
             Phone.Settle();
-            task.GetAwaiter().GetResult();
-        }
-
-        /// <summary>Runs the main thread until the condition holds (at most 10 s).</summary>
-        private static void WaitFor(Func<bool> done)
-        {
-            var watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < 10000)
-            {
-                Phone.RunOne(10);
-            }
-        }
-
-        /// <summary>
-        /// Runs a command and the main thread until the screen shows one of the texts (answers come
-        /// from the server, and some screens never go quiet while an animation runs).
-        /// </summary>
-        private static string Until(AppSession session, string command, params string[] texts)
-        {
-            session.Screen.Execute(command);
-            string screen = null;
-            WaitFor(() => texts.Any((screen = session.Screen.Render()).Contains));
-            return screen;
         }
     }
 }

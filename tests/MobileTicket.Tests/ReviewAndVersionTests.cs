@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -18,6 +17,7 @@ using MobileTicket.PhoneStandIn;
 using Plugin.StoreReview;
 using Xamarin.Forms.Internals;
 using Xunit;
+using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
@@ -138,11 +138,7 @@ namespace MobileTicket.Tests
                     session.Do(command);
                 }
 
-                var watch = Stopwatch.StartNew();
-                while (!Phone.Dialogs.OfType<AlertArguments>().Any() && !(check.IsCompleted && command == null) && watch.ElapsedMilliseconds < 10000)
-                {
-                    Phone.RunOne(10);
-                }
+                RunUntil(() => Phone.Dialogs.OfType<AlertArguments>().Any() || (check.IsCompleted && command == null));
 
                 Phone.Settle();
                 return Phone.Dialogs.OfType<AlertArguments>().SingleOrDefault();
