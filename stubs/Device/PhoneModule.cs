@@ -16,6 +16,8 @@ namespace MobileTicket.PhoneStandIn
                 .SingleInstance();
 
             builder.RegisterType<PhoneConfiguration>().AsImplementedInterfaces().SingleInstance();
+            // The Android head's own notification service: it needs nothing of Android but the tray.
+            builder.RegisterType<MobileTicket.Forms.Droid.Services.AndroidNotificationService>().AsImplementedInterfaces().SingleInstance();
 
             base.Load(builder);
         }

@@ -12,11 +12,8 @@ using System.Threading.Tasks;
 
 using MobileTicket.Forms;
 using MobileTicket.Forms.Content.Models.NotificationPush;
-using MobileTicket.Forms.ExtensionMethods;
 using MobileTicket.Forms.Services;
 using MobileTicket.Forms.Services.NotificationPush;
-
-using Plugin.LocalNotification;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -162,51 +159,6 @@ namespace MobileTicket.PhoneStandIn.Services
                 }
             }
         }
-    }
-
-    /// <summary>Local notifications through the notification tray (Plugin.LocalNotification), as on Android.</summary>
-    public class NotificationService : INotificationService
-    {
-        public void SendNotification(Notification notification, NotificationStatusChannel channel)
-        {
-            NotificationCenter.Current.Show(new NotificationRequest
-            {
-                NotificationId = notification.Id,
-                Title = notification.Title,
-                BadgeNumber = 1,
-                Description = notification.Body,
-                ReturningData = notification.ReturningData,
-                Schedule = new NotificationRequestSchedule
-                {
-                    NotifyTime = DateTime.Now.Add(notification.Schedule),
-                    NotifyAutoCancelTime = DateTime.Now.Add(notification.Schedule).AddMinutes(60),
-                },
-            });
-        }
-
-        /// <summary>The lowest positive id not yet recorded, then recorded; ids are never released.</summary>
-        public async Task<int> GenerateId()
-        {
-            var notificationData = await SecureStorageExtensions.GetDataAsync<SecureStorageKeys.NotificationData>("MTICKET:NOTIFICATION");
-            if (notificationData?.UsedIds == null)
-            {
-                notificationData = new SecureStorageKeys.NotificationData();
-            }
-
-            for (var i = 1; i < int.MaxValue; i++)
-            {
-                if (!notificationData.UsedIds.Contains(i))
-                {
-                    notificationData.UsedIds.Add(i);
-                    await SecureStorageExtensions.SetDataAsync("MTICKET:NOTIFICATION", new SecureStorageKeys.NotificationData { UsedIds = notificationData.UsedIds });
-                    return i;
-                }
-            }
-
-            return 0;
-        }
-
-        public void CancelNotification(int notificationId) => NotificationCenter.Current.Cancel(notificationId);
     }
 
     public class OsVersionProvider : IProvideOsVersion

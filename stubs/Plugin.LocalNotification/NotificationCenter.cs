@@ -26,6 +26,8 @@ namespace Plugin.LocalNotification
         public string ReturningData { get; set; }
 
         public NotificationRequestSchedule Schedule { get; set; }
+
+        public AndroidOption.AndroidOptions Android { get; set; }
     }
 
     public class NotificationEventArgs : EventArgs
@@ -81,5 +83,18 @@ namespace Plugin.LocalNotification
     public static class NotificationCenter
     {
         public static LocalNotificationCenter Current { get; } = new LocalNotificationCenter();
+    }
+}
+
+namespace Plugin.LocalNotification.AndroidOption
+{
+    /// <summary>What the Android head asks of its notifications; kept with the request, the tray here has no channels.</summary>
+    public class AndroidOptions
+    {
+        public TimeSpan? TimeoutAfter { get; set; }
+
+        public bool AutoCancel { get; set; }
+
+        public string ChannelId { get; set; }
     }
 }

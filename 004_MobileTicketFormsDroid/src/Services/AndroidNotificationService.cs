@@ -8,7 +8,7 @@ using Plugin.LocalNotification;
 
 using Xamarin.Essentials;
 
-using static SecureStorageKeys;
+using static MobileTicket.Forms.SecureStorageKeys;
 
 namespace MobileTicket.Forms.Droid.Services
 {
