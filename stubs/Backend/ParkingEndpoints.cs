@@ -138,9 +138,10 @@ namespace Backend
                 }
             });
 
-            // Checks the amount against the zone's price for the duration (a new paid stay lasts at
-            // least the zone's minimum; a free one may be shorter), pays, then makes the ticket or
-            // lengthens the running one the offer follows.
+            // Checks the amount against the zone's price for the duration (a new paid hourly stay lasts
+            // at least the zone's minimum, a free one may be shorter, and no hourly stay outlasts the
+            // zone's longest; a pass lasts its own validity), pays, then makes the ticket or lengthens
+            // the running one the offer follows.
             api.MapPost("business-transaction-parking-requests", async (HttpContext c) =>
             {
                 var request = await c.Body<ParkingTransactionRequest>();
@@ -162,7 +163,7 @@ namespace Backend
                     var expected = hourly ? zone.Price(duration.TotalMinutes, payload.FreeMinutes) : (double)product.Price;
                     if (!hourly && !zone.ContractProductIds.Contains(product.Id))
                         return Http.Error("This offer is not sold here.");
-                    if (duration.TotalMinutes < (ticket == null && expected > 0 ? zone.MinMinutes - 0.5 : 1) || start + duration > (ticket?.StartValidity ?? start).AddMinutes(zone.MaxMinutes + 0.5))
+                    if (hourly && (duration.TotalMinutes < (ticket == null && expected > 0 ? zone.MinMinutes - 0.5 : 1) || start + duration > (ticket?.StartValidity ?? start).AddMinutes(zone.MaxMinutes + 0.5)))
                         return Http.Error("This duration is not allowed here.");
                     if (Math.Abs(expected - (double)request.Amount) > 0.005)
                         return Http.Error("The price has changed, please try again.");

@@ -100,6 +100,7 @@ namespace MobileTicket.Tests
             session.Do(Item(list, "Resident free ride"));
             var report = session.Do("Validate");
             Assert.Contains("Your ticket is validated", report);
+            Assert.DoesNotContain("(loading...)", report);
             Assert.Contains("Resident free ride", report);
             var activation = me.Activations.Single();
             Assert.Equal(FreeRide, activation.ProductId);

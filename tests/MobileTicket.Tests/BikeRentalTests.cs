@@ -39,7 +39,7 @@ namespace MobileTicket.Tests
             var order = session.Do("tap BikeTicketButtonOpen");
             Assert.Contains("5.00 € will be held on your card as a deposit.", order);
             Assert.Contains("1.00 € per hour", order);
-            Assert.Contains("card_declined", session.Do("tap Pay"));
+            Assert.Contains("*** Order: Your card was refused by your bank.", session.Do("tap Pay"));
             session.Do("OK");
             Assert.Null(Me(session).BikeTicket);
 

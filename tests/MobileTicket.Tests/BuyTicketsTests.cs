@@ -55,10 +55,17 @@ namespace MobileTicket.Tests
 
             var screen = session.Do("tap Pay");
 
-            Assert.Contains("*** Order: card_declined", screen);
+            Assert.Contains("*** Order: Your card was refused by your bank.", screen);
             Assert.Contains("=== HomePageMapView ===", session.Do("OK"));
             Assert.Empty(me.Contracts);
             Assert.Empty(me.Transactions);
+        }
+
+        [Fact]
+        public void DeclineCodesAreToldInTheAppsOwnWordsAndOthersByTheDefaultOne()
+        {
+            Assert.Equal("Your card has expired.", new CardDeclinedException("expired_card").Message);
+            Assert.Equal("Your card was declined.", new CardDeclinedException("do_not_honor").Message);
         }
 
         [Fact]

@@ -177,6 +177,28 @@ namespace MobileTicket.Tests
         }
 
         [Fact]
+        public void PassIsBoughtFromTheMetersPassesForItsOwnLength()
+        {
+            using var session = new AppSession();
+            var me = WithCard(session);
+            session.Store.AcceptPayments = true;
+            WaitAndSettle(ServiceLocator.Current.GetInstance<ICustomerVehicleService>().RegisterVehicleAsync(new RegisterVehicleRequest { NumberPlate = "AB123CD", Name = "Clio" }, CancellationToken.None));
+
+            session.Until("tap StreetParkingFilter", "meter 101");
+            session.Until("type StreetParkingSearchBar 201", "meter 201 (selected)");
+            session.Until("tap Pay for parking", "Clio · AB-123-CD");
+            Assert.Contains("2) Passes", session.Until("1", "Passes"));
+            Assert.Contains("1) Day pass · 8.00 €", session.Until("2", "Day pass"));
+            session.Until("1", "4242");
+            Assert.Contains("Payment confirmed", session.Until("tap Pay", "Payment confirmed"));
+
+            // A pass lasts its own day, past the zone's longest hourly stay, and is not extended.
+            var ticket = Assert.Single(me.ParkingTickets);
+            Assert.Equal((GreenMeter, false, TimeSpan.FromDays(1)), (ticket.AssetUri, ticket.CanExtend, ticket.EndValidity - ticket.StartValidity));
+            Assert.Equal(8.00m, Assert.Single(Assert.Single(me.Transactions).Operations).Amount);
+        }
+
+        [Fact]
         public void TicketShowsItsTimeLeftThenExpiredThenLeaves()
         {
             using var session = new AppSession();

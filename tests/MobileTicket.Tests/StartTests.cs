@@ -18,6 +18,7 @@ namespace MobileTicket.Tests
 
             var menu = session.Do("tap MenuBtn");
             Assert.Contains("My account", menu);
+            Assert.Contains("  1.0.0", menu);
         }
     }
 }

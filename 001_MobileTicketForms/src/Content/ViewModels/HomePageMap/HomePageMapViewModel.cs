@@ -10,6 +10,7 @@ using System.Windows.Input;
 using CommonServiceLocator;
 using Microsoft.AppCenter.Crashes;
 using MobileTicket.Forms.Annotations;
+using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.Content.Models;
 using MobileTicket.Forms.Content.ViewModels.ParkingTickets;
 using MobileTicket.Forms.Content.ViewModels.TravelTickets;
@@ -158,7 +159,8 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
             IStreetLineService streetLineService,
             IDisplayCustomAlertService displayCustomAlertService,
             IQuickAccessTransportTicketProvider quickAccessTransportTicketProvider,
-            ILoadingPageService loadingPageService)
+            ILoadingPageService loadingPageService,
+            IProvideVersionNumber versionNumberProvider)
         {
             this._transportStationsProvider = transportStationsProvider;
             this._bikeRentalService = bikeRentalService;
@@ -176,6 +178,7 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
             this._displayCustomAlertService = displayCustomAlertService;
             this._quickAccessTransportTicketProvider = quickAccessTransportTicketProvider;
             this._loadingPageService = loadingPageService;
+            this.VersionNumber = versionNumberProvider.Get();
 
             // Every layer starts empty, so AddPinsInZone can walk all of them before each one has
             // been loaded.

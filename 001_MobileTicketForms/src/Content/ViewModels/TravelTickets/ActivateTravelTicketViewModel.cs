@@ -265,6 +265,8 @@ namespace MobileTicket.Forms.Content.ViewModels.TravelTickets
 
                         await Application.Current.MainPage.Navigation.PushAsync(
                             new ActivateTravelTicketReportView(result));
+
+                        Device.BeginInvokeOnMainThread(() => _loadingPageService.HideLoadingPage());
                     }
                     else
                     {

@@ -11,6 +11,9 @@ namespace MobileTicket.Forms.Content.Views.ETickets {
     /// </summary>
     public partial class TravelTicketSynthesisTemplate : Xamarin.Forms.ContentView {
         
+        private Grid TravelProductLayout;
+        private ProgressBar TravelProgressBar;
+
         private void InitializeComponent() {
             Padding = new Thickness(0, 0, 0, 5);
 
@@ -217,10 +220,10 @@ namespace MobileTicket.Forms.Content.Views.ETickets {
         }
 
         /// <summary>
-        /// The cast throws if the key is missing or holds another type.
+        /// Looks in the merged dictionaries too; throws if the key is missing or holds another type.
         /// </summary>
         private static T GetResource<T>(string key) {
-            return (T)Application.Current.Resources[key];
+            return Application.Current.Resources.TryGetValue(key, out var value) ? (T)value : throw new System.Collections.Generic.KeyNotFoundException(key);
         }
 
         private static string Translate(string key) {

@@ -7,6 +7,9 @@ namespace MobileTicket.Forms.Content.Views.UserAccount.ResidentRequest
 {
     public partial class IdentityFormView : ContentPage
     {
+        private ValidationGroupBehavior identity_form;
+        private Entry FirstName, LastName, BirthDateDay, BirthDateMonth, BirthDateYear;
+
         /// <summary>
         /// identity_form is created first because CreateRequiredEntry puts each entry's validation
         /// in this group; a null group would leave the fields outside the save button's IsValid
@@ -289,9 +292,9 @@ namespace MobileTicket.Forms.Content.Views.UserAccount.ResidentRequest
 
         private static object FindStaticResource(string key)
         {
-            // The ResourceDictionary indexer throws if the key is missing, so every key used here
+            // Looks in the merged dictionaries too; a missing key throws, so every key used here
             // must exist in the application resources.
-            return Application.Current.Resources[key];
+            return Application.Current.Resources.TryGetValue(key, out var value) ? value : throw new System.Collections.Generic.KeyNotFoundException(key);
         }
 
         private static string Translate(string key)
