@@ -48,21 +48,23 @@ namespace MobileTicket.Forms.Content.Models
         /// </summary>
         protected sealed override async void CheckExpiration()
         {
-            if (!IsExpired)
+            if (!IsExpired || !IsRentalDone)
             {
                 // A default ValidUntil means no end date, so the ticket never expires.
                 if (ValidUntil != default(DateTimeOffset) && DateTimeOffset.Compare(ValidUntil, DateTimeOffset.Now) < 0)
                 {
+                    var wasExpired = IsExpired;
                     IsExpired = true;
 
                     if (!(await ServiceLocator.Current.GetInstance<IBikeRentalService>().GetBikes(CancellationToken.None)).Any())
                     {
                         IsRentalDone = true;
                     }
-                    else
+                    else if (!wasExpired)
                     {
                         // Bikes are still out, so checks slow to once a minute; the earlier timer
-                        // is replaced without being disposed here.
+                        // is disposed so it stops asking for the bikes every second.
+                        Timer?.Dispose();
                         Timer = new Timer((_) => Device.BeginInvokeOnMainThread(() => { OnPropertyChanged(nameof(ValidUntil)); OnPropertyChanged(nameof(Progress)); CheckExpiration(); }), null, TimeSpan.FromMinutes(1), TimeSpan.FromMinutes(1));
                     }
                 }
