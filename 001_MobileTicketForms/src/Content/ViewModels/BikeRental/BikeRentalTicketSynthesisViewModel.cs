@@ -69,10 +69,20 @@ namespace MobileTicket.Forms.Content.ViewModels.BikeRental
 
                 if (cfg != null)
                 {
-                    // FirstOrDefault may yield null, in which case reading Price below throws
-                    // inside the async command.
+                    // FirstOrDefault may yield null, in which case an error is shown and the
+                    // modal stays open.
                     var productHour = cfg.ToProductOrderItems(ProductOrderType.BikeRentalHour).FirstOrDefault();
                     var productDeposit = cfg.ToProductOrderItems(ProductOrderType.BikeRentalDeposit).FirstOrDefault();
+
+                    if (productHour == null || productDeposit == null)
+                    {
+                        await Device.InvokeOnMainThreadAsync(() => Xamarin.Forms.Application.Current.MainPage
+                            .DisplayAlert(
+                                Translations.GLOBAL_ERRORMODAL_TITLE,
+                                Translations.GLOBAL_ERRORMODAL_UNABLECONNECT,
+                                Translations.GLOBAL_ERRORMODAL_RETURN));
+                        return;
+                    }
 
                     // The modal ticket view is closed before the order page is pushed onto the
                     // main page's own stack.
