@@ -74,10 +74,16 @@ namespace MobileTicket.Forms.Content.ViewModels.HomePageMap
 
             // Re-raises DepartureDateTimes every 30 seconds, first after 30 seconds, so bound
             // relative times ("in 3 min") are recomputed though the array itself never changes.
-            _timer = new Timer(_ =>
+            var self = new WeakReference<TimeTableRow>(this);
+            Timer timer = null;
+            timer = new Timer(_ =>
             {
-                OnPropertyChanged(nameof(DepartureDateTimes));
+                if (self.TryGetTarget(out var row))
+                    row.OnPropertyChanged(nameof(DepartureDateTimes));
+                else
+                    timer?.Dispose();
             }, null, TimeSpan.FromSeconds(30), TimeSpan.FromSeconds(30));
+            _timer = timer;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
