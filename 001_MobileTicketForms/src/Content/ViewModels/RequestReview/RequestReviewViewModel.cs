@@ -74,10 +74,11 @@ namespace MobileTicket.Forms.Content.ViewModels.RequestReview
         }
 
         /// <summary>
-        /// Loaded asynchronously in the constructor and used in every action without a null check,
-        /// so an action run before loading finishes throws.
+        /// Loaded asynchronously in the constructor; every action waits for that load to finish.
         /// </summary>
         private SecureStorageKeys.CustomerData _customerData { get; set; }
+
+        private readonly Task _loadCustomerDataTask;
 
         public ICommand MaybeLaterCommand { get; }
         public ICommand SatisfiedCommand { get; set; }
@@ -119,20 +120,31 @@ namespace MobileTicket.Forms.Content.ViewModels.RequestReview
                 new Command(async () => await ManageActionAsync(RequestReviewActionEnum.NotSatisfiedCancel));
             HideForeverCommand = new Command(async () => await ManageActionAsync(RequestReviewActionEnum.HideForever));
 
-            // Fire-and-forget load. CanHideForever becomes true only after an earlier prompt has
+            // Background load. CanHideForever becomes true only after an earlier prompt has
             // been handled, since SaveCustomerDataAsync stamps LastRequestReview.
-            _ = Task.Run(async () =>
+            _loadCustomerDataTask = Task.Run(async () =>
             {
-                _customerData = await "MTICKET:CUSTOMER_DATA".GetDataAsync<SecureStorageKeys.CustomerData>();
-                Device.BeginInvokeOnMainThread(() =>
+                try
                 {
-                    CanHideForever = _customerData.LastRequestReview.HasValue;
-                });
+                    _customerData = await "MTICKET:CUSTOMER_DATA".GetDataAsync<SecureStorageKeys.CustomerData>();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        CanHideForever = _customerData?.LastRequestReview.HasValue ?? false;
+                    });
+                }
+                catch (Exception e)
+                {
+                    Crashes.TrackError(e);
+                }
             });
         }
 
         private async Task ManageActionAsync(RequestReviewActionEnum requestReviewActionEnum)
         {
+            await _loadCustomerDataTask;
+            if (_customerData == null)
+                _customerData = new SecureStorageKeys.CustomerData();
+
             switch (requestReviewActionEnum)
             {
                 case RequestReviewActionEnum.Satisfied:
