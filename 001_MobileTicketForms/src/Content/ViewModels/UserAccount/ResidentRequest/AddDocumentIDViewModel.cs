@@ -125,42 +125,51 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
         /// </summary>
         internal async Task CaptureIDDocument()
         {
-            var captureWidth = 1000;
-            var mediaFile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+            try
             {
-                MaxWidthHeight = captureWidth,
-                CompressionQuality = 80,
-                PhotoSize = PhotoSize.MaxWidthHeight,
-                DefaultCamera = CameraDevice.Rear
-            });
-
-            // The loading page is shown only after the camera returns, so it covers the byte copy
-            // and not the camera UI.
-            Device.BeginInvokeOnMainThread(() => { _loadingPageService.ShowLoadingPage(); });
-
-            // A null media file means the user cancelled; the loading page is still hidden below.
-            if (mediaFile != null)
-            {
-                IDDocumentMimeType = "image/jpg";
-                using (var memoryStream = new MemoryStream())
+                var captureWidth = 1000;
+                var mediaFile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
-                    // Uses the stream with the image rotated, so the stored bytes match the
-                    // orientation the user saw.
-                    var stream = mediaFile.GetStreamWithImageRotatedForExternalStorage();
-                    stream.CopyTo(memoryStream);
-                    IDDocumentBytes = memoryStream.ToArray();
+                    MaxWidthHeight = captureWidth,
+                    CompressionQuality = 80,
+                    PhotoSize = PhotoSize.MaxWidthHeight,
+                    DefaultCamera = CameraDevice.Rear
+                });
+
+                // The loading page is shown only after the camera returns, so it covers the byte copy
+                // and not the camera UI.
+                Device.BeginInvokeOnMainThread(() => { _loadingPageService.ShowLoadingPage(); });
+
+                // A null media file means the user cancelled; the loading page is still hidden below.
+                if (mediaFile != null)
+                {
+                    IDDocumentMimeType = "image/jpg";
+                    using (var memoryStream = new MemoryStream())
+                    {
+                        // Uses the stream with the image rotated, so the stored bytes match the
+                        // orientation the user saw.
+                        var stream = mediaFile.GetStreamWithImageRotatedForExternalStorage();
+                        stream.CopyTo(memoryStream);
+                        IDDocumentBytes = memoryStream.ToArray();
+                    }
+
+                    // The factory opens a new stream over the bytes on every call, so the preview can
+                    // be read more than once.
+                    var document = ImageSource.FromStream(() => new MemoryStream(IDDocumentBytes));
+                    IDDocument = document;
+                    // Timestamp name to tenths of a second, for example Photo_2403151230451.jpg.
+                    IDDocumentName = $"Photo_{DateTimeOffset.Now.ToString("yyMMddHHmmssF")}.jpg";
+                    IsValidatingDocument = true;
                 }
 
-                // The factory opens a new stream over the bytes on every call, so the preview can
-                // be read more than once.
-                var document = ImageSource.FromStream(() => new MemoryStream(IDDocumentBytes));
-                IDDocument = document;
-                // Timestamp name to tenths of a second, for example Photo_2403151230451.jpg.
-                IDDocumentName = $"Photo_{DateTimeOffset.Now.ToString("yyMMddHHmmssF")}.jpg";
-                IsValidatingDocument = true;
+                Device.BeginInvokeOnMainThread(() => { _loadingPageService.HideLoadingPage(); });
             }
-
-            Device.BeginInvokeOnMainThread(() => { _loadingPageService.HideLoadingPage(); });
+            catch (Exception e)
+            {
+                Crashes.TrackError(e);
+                Device.BeginInvokeOnMainThread(() => { _loadingPageService.HideLoadingPage(); });
+                _errorModalService.DisplayError(Translations.CUSTOMERRESIDENTREQUEST_FILESELECTION_ERROR, this);
+            }
         }
 
         /// <summary>
