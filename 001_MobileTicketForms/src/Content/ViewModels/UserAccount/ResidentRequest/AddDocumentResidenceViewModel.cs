@@ -109,36 +109,44 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
         /// </summary>
         internal async Task CaptureResidenceDocument()
         {
-            var captureWidth = 1000;
-            var mediaFile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+            try
             {
-                MaxWidthHeight = captureWidth,
-                CompressionQuality = 80,
-                PhotoSize = PhotoSize.MaxWidthHeight,
-                DefaultCamera = CameraDevice.Rear
-            });
-
-            // Shown only after the camera closes, and hidden below even when the user cancelled.
-            Device.BeginInvokeOnMainThread(() => { _loadingPageService.ShowLoadingPage(); });
-
-            if (mediaFile != null)
-            {
-                using (var memoryStream = new MemoryStream())
+                var captureWidth = 1000;
+                var mediaFile = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
-                    // Rotated stream keeps the saved image upright as the user saw it.
-                    var stream = mediaFile.GetStreamWithImageRotatedForExternalStorage();
-                    stream.CopyTo(memoryStream);
-                    ResidenceDocumentBytes = memoryStream.ToArray();
+                    MaxWidthHeight = captureWidth,
+                    CompressionQuality = 80,
+                    PhotoSize = PhotoSize.MaxWidthHeight,
+                    DefaultCamera = CameraDevice.Rear
+                });
+
+                // Shown only after the camera closes, and hidden below even when the user cancelled.
+                Device.BeginInvokeOnMainThread(() => { _loadingPageService.ShowLoadingPage(); });
+
+                if (mediaFile != null)
+                {
+                    using (var memoryStream = new MemoryStream())
+                    {
+                        // Rotated stream keeps the saved image upright as the user saw it.
+                        var stream = mediaFile.GetStreamWithImageRotatedForExternalStorage();
+                        stream.CopyTo(memoryStream);
+                        ResidenceDocumentBytes = memoryStream.ToArray();
+                    }
+
+                    ResidenceDocumentMimeType = "image/jpg";
+
+                    // Each call of the factory makes a new stream over the bytes, so the preview can
+                    // reload.
+                    var document = ImageSource.FromStream(() => new MemoryStream(ResidenceDocumentBytes));
+                    ResidenceDocument = document;
+                    ResidenceDocumentName = $"Photo_{DateTimeOffset.Now.ToString("yyMMddHHmmssF")}.jpg";
+                    IsValidatingDocument = true;
                 }
-
-                ResidenceDocumentMimeType = "image/jpg";
-
-                // Each call of the factory makes a new stream over the bytes, so the preview can
-                // reload.
-                var document = ImageSource.FromStream(() => new MemoryStream(ResidenceDocumentBytes));
-                ResidenceDocument = document;
-                ResidenceDocumentName = $"Photo_{DateTimeOffset.Now.ToString("yyMMddHHmmssF")}.jpg";
-                IsValidatingDocument = true;
+            }
+            catch (Exception e)
+            {
+                Crashes.TrackError(e);
+                _errorModalService.DisplayError(Translations.CUSTOMERRESIDENTREQUEST_FILESELECTION_ERROR, this);
             }
 
             Device.BeginInvokeOnMainThread(() => { _loadingPageService.HideLoadingPage(); });
