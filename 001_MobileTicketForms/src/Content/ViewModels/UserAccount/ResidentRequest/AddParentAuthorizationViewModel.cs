@@ -111,39 +111,48 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
                 // capture, and the finally hides the loading page before it is even shown.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var photo = await CrossMedia.Current.TakePhotoAsync(
-                        new StoreCameraMediaOptions()
-                        {
-                            MaxWidthHeight = maxPhotoSize,
-                            CompressionQuality = 80,
-                            PhotoSize = PhotoSize.MaxWidthHeight,
-                            DefaultCamera = CameraDevice.Rear
-                        }
-                    );
-
-                    Device.BeginInvokeOnMainThread(
-                        () => { _loadingPageService.ShowLoadingPage(); });
-                    
-                    if (photo != null)
+                    try
                     {
-                        using (var ms = new MemoryStream())
-                        {
-                            photo.GetStreamWithImageRotatedForExternalStorage().CopyTo(ms);
-                            ParentAuthorizationBytes = ms.ToArray();
-#pragma warning disable 618
-                            var imageSource = ImageSource.FromStream(() =>
+                        var photo = await CrossMedia.Current.TakePhotoAsync(
+                            new StoreCameraMediaOptions()
                             {
-                                return new MemoryStream(ParentAuthorizationBytes);
-                            });
-#pragma warning restore 618
-                            ParentAuthorization = imageSource;
-                        }
-                    }
+                                MaxWidthHeight = maxPhotoSize,
+                                CompressionQuality = 80,
+                                PhotoSize = PhotoSize.MaxWidthHeight,
+                                DefaultCamera = CameraDevice.Rear
+                            }
+                        );
+
+                        Device.BeginInvokeOnMainThread(
+                            () => { _loadingPageService.ShowLoadingPage(); });
                     
-                    // Hides the loading page shown above once the photo has been processed or
-                    // cancelled.
-                    Device.BeginInvokeOnMainThread(
-                        () => { _loadingPageService.HideLoadingPage(); });
+                        if (photo != null)
+                        {
+                            using (var ms = new MemoryStream())
+                            {
+                                photo.GetStreamWithImageRotatedForExternalStorage().CopyTo(ms);
+                                ParentAuthorizationBytes = ms.ToArray();
+#pragma warning disable 618
+                                var imageSource = ImageSource.FromStream(() =>
+                                {
+                                    return new MemoryStream(ParentAuthorizationBytes);
+                                });
+#pragma warning restore 618
+                                ParentAuthorization = imageSource;
+                            }
+                        }
+                    
+                        // Hides the loading page shown above once the photo has been processed or
+                        // cancelled.
+                        Device.BeginInvokeOnMainThread(
+                            () => { _loadingPageService.HideLoadingPage(); });
+                    }
+                    catch (Exception ex)
+                    {
+                        Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                        Device.BeginInvokeOnMainThread(
+                            () => { _loadingPageService.HideLoadingPage(); });
+                    }
                 });
             }
             catch (Exception ex)
