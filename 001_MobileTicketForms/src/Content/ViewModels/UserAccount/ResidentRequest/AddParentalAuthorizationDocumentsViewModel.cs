@@ -92,7 +92,16 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
             NextCommand = new Command(async () => { await SaveAndContinueAsync(); }, () => Documents.Any());
             
             ClearCommand = new Command(() => { ClearDocument(); });
-            CaptureDocumentCommand = new Command(async () => { await CaptureResidenceDocument(); });
+            CaptureDocumentCommand = new Command(async () =>
+            {
+                try { await CaptureResidenceDocument(); }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    Device.BeginInvokeOnMainThread(() => { _loadingPageService.HideLoadingPage(); });
+                    _errorModalService.DisplayError(Translations.CUSTOMERRESIDENTREQUEST_FILESELECTION_ERROR, this);
+                }
+            });
             SelectDocumentCommand = new Command(() => { SelectParentalAuthorizationDocument(); });
             ConfirmDocumentCommand = new Command(() => { ConfirmParentalAuthorizationDocument(); });
             DownloadCommand = new Command(() => { ShareParentAuthorizationFormular(); });
@@ -118,26 +127,31 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
         }
 
         private async void SaveOrShareFile(string fileName, string shareTitle, byte[] data, string mimeType) {
-            // The file is always written to the cache directory first, because that path is the
-            // one handed to the share sheet on non-Android platforms.
-            string fileAbsolutePath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, fileName);
-            System.IO.File.WriteAllBytes(fileAbsolutePath, data);
+            try {
+                // The file is always written to the cache directory first, because that path is the
+                // one handed to the share sheet on non-Android platforms.
+                string fileAbsolutePath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, fileName);
+                System.IO.File.WriteAllBytes(fileAbsolutePath, data);
  
-            // On Android the file is written a second time under AppDataDirectory and opened with
-            // the launcher instead of shared, so the user gets a viewer for the PDF directly.
-            if (Device.RuntimePlatform == "Android" && !string.IsNullOrEmpty(Xamarin.Essentials.FileSystem.AppDataDirectory)) {
-                string fileSystemPath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, fileName);
-                System.IO.File.WriteAllBytes(fileSystemPath, data);
-                var androidFile = new ReadOnlyFile(fileSystemPath, mimeType);
-                await Launcher.OpenAsync(new OpenFileRequest(shareTitle, androidFile));
-            }
-            else
-            {
-                await Share.RequestAsync(new ShareFileRequest
+                // On Android the file is written a second time under AppDataDirectory and opened with
+                // the launcher instead of shared, so the user gets a viewer for the PDF directly.
+                if (Device.RuntimePlatform == "Android" && !string.IsNullOrEmpty(Xamarin.Essentials.FileSystem.AppDataDirectory)) {
+                    string fileSystemPath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, fileName);
+                    System.IO.File.WriteAllBytes(fileSystemPath, data);
+                    var androidFile = new ReadOnlyFile(fileSystemPath, mimeType);
+                    await Launcher.OpenAsync(new OpenFileRequest(shareTitle, androidFile));
+                }
+                else
                 {
-                    Title = shareTitle,
-                    File = new ShareFile(fileAbsolutePath,  mimeType)
-                });
+                    await Share.RequestAsync(new ShareFileRequest
+                    {
+                        Title = shareTitle,
+                        File = new ShareFile(fileAbsolutePath,  mimeType)
+                    });
+                }
+            } catch (Exception ex) {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                _errorModalService.DisplayError("Error opening file", this);
             }
         }
         internal async Task CaptureResidenceDocument()
