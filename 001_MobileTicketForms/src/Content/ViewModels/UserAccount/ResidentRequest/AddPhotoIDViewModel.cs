@@ -79,13 +79,13 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
                 if (cameraPermission != PermissionStatus.Granted) {
                     cameraPermission =
                         await Permissions.RequestAsync<Permissions.Camera> ();
-                    // If the user refuses the settings alert, execution continues and the camera
-                    // is still attempted.
+                    // If the user refuses the settings alert, the camera is not attempted.
                     if (cameraPermission != PermissionStatus.Granted) {
                         if (await Application.Current.MainPage.DisplayAlert(MobileTicket.Forms.Localisation.Translations.CREATERESIDENTREQUEST_SETTINGSTITLE, MobileTicket.Forms.Localisation.Translations.CREATERESIDENTREQUEST_CAMERASETTINGS, MobileTicket.Forms.Localisation.Translations.CREATERESIDENTREQUEST_OPENSETTINGS, MobileTicket.Forms.Localisation.Translations.CREATERESIDENTREQUEST_CANCELOPENSETTINGS)) {
                             _systemActions.OpenAppSettings();
                             return;
                         }
+                        return;
                     }
                 }
             }
@@ -121,9 +121,8 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
             }
 
             try {
-                // Posted to the main thread and not awaited, so the method completes before the
-                // photo exists and the catch below does not see capture errors.
-                Device.BeginInvokeOnMainThread(async () => {
+                // Run on the main thread and awaited, so the catch below sees capture errors.
+                await Device.InvokeOnMainThreadAsync(async () => {
                     var photo = await CrossMedia.Current.TakePhotoAsync(
                         new StoreCameraMediaOptions() {
                             MaxWidthHeight = maxPhotoSize,
