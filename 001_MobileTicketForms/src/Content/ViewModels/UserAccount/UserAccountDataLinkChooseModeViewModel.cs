@@ -88,8 +88,8 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
         }
 
         /// <summary>
-        /// Only BusinessException is caught here; any other exception leaves this method after the
-        /// finally block has hidden the loading page.
+        /// A BusinessException shows its own message; any other exception shows the connection
+        /// error. The finally block always hides the loading page.
         /// </summary>
         private async Task TransferAccount()
         {
@@ -107,6 +107,10 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
                 {
                     _errorModalService.DisplayError(e.Message, this);
                     await Application.Current.MainPage.Navigation.PopToRootAsync();
+                }
+                catch (Exception)
+                {
+                    _errorModalService.DisplayError(Translations.GLOBAL_ERRORMODAL_UNABLECONNECT, this);
                 }
                 finally
                 {
