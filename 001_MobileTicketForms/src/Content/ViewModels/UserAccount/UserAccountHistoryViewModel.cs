@@ -156,7 +156,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
 
                 if (document != null)
                 {
-                    SaveOrShareFile("MTicketTransaction.pdf", "Transactions M'Ticket", document, "application/pdf");
+                    await SaveOrShareFile("MTicketTransaction.pdf", "Transactions M'Ticket", document, "application/pdf");
                 }
                 
                 
@@ -185,7 +185,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
                 
                 if(data != null)
                 {
-                    SaveOrShareFile("Historique.pdf", "Historique M'Ticket", data, "application/pdf");
+                    await SaveOrShareFile("Historique.pdf", "Historique M'Ticket", data, "application/pdf");
                 }
             }
             catch (Exception e)
@@ -203,7 +203,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
         /// Writes to the cache directory first; the same fixed file name is reused, so each
         /// download overwrites the previous one.
         /// </summary>
-        private async  void SaveOrShareFile(string fileName, string shareTitle, byte[] data, string mimeType)
+        private async Task SaveOrShareFile(string fileName, string shareTitle, byte[] data, string mimeType)
         {
             string tempFilePath = Path.Combine(FileSystem.CacheDirectory, fileName);
             System.IO.File.WriteAllBytes(tempFilePath, data);
