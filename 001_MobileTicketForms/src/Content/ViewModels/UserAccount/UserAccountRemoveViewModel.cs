@@ -61,7 +61,11 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
                     error = 2;
                 }
 
-                // On failure the loading page shown above is not hidden in this method.
+                // On failure the loading page shown above is hidden before the alert.
+                if (error != 0)
+                {
+                    Device.BeginInvokeOnMainThread(_loadingPageService.HideLoadingPage);
+                }
                 switch (error)
                 {
                     case 1:
