@@ -96,6 +96,7 @@ namespace MobileTicket.Forms.Content.Views.ETickets
         {
             CancellationTokenSourceAnimation?.Cancel();
             CancellationTokenSourceAnimation?.Dispose();
+            CancellationTokenSourceAnimation = null;
             base.OnDisappearing();
         }
 
