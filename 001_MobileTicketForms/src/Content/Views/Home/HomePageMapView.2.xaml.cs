@@ -124,7 +124,7 @@ namespace MobileTicket.Forms.Content.Views.Home
             HideAssets();
 
             if (displayedType != HomePagePinType.None)
-                await _vm.LoadPmrParkings().ContinueWith((t) => DisplayAssets(new Essentials.Location(HomePageMap.CameraPosition.Target.Latitude, HomePageMap.CameraPosition.Target.Longitude), HomePageMap.CameraPosition.Zoom));
+                await _vm.LoadPmrParkings().ContinueWith((t) => DisplayAssets(new Essentials.Location(HomePageMap.CameraPosition.Target.Latitude, HomePageMap.CameraPosition.Target.Longitude), HomePageMap.CameraPosition.Zoom), TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         private async void StreetParkingFilter_Clicked(object sender, EventArgs e)
@@ -155,15 +155,13 @@ namespace MobileTicket.Forms.Content.Views.Home
                        DisplayAssets(new Essentials.Location(HomePageMap.CameraPosition.Target.Latitude, HomePageMap.CameraPosition.Target.Longitude),
                                 HomePageMap.CameraPosition.Zoom);
                        DisplayStreetParkingLines();
-                   });
+                   }, TaskScheduler.FromCurrentSynchronizationContext());
 
 
         }
 
         private void DisplayStreetParkingLines()
         {
-            // This runs on the main thread because the parking-line loaders call it from a
-            // ContinueWith continuation, which may run off the UI thread.
             Device.BeginInvokeOnMainThread(() =>
             {
                 // Distances are in degrees because the point is built as (longitude, latitude), so
