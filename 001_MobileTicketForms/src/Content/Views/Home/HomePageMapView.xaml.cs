@@ -291,7 +291,7 @@ namespace MobileTicket.Forms.Content.Views.Home
                 QuickAccessMenu.WidthRequest = 225;
                 QuickAccessMenu.HeightRequest = 43;
                 QuickAccessMenu.CornerRadius = 0;
-                QuickAccessMenu.BackgroundColor = Color.FromRgba(15, 47, 79, 1);
+                QuickAccessMenu.BackgroundColor = Color.FromRgba(15, 47, 79, 255);
             });
         }
 
@@ -305,7 +305,7 @@ namespace MobileTicket.Forms.Content.Views.Home
                 MainContent.HeightRequest = 50;
                 QuickAccessMenu.HeightRequest = 55;
                 QuickAccessMenu.CornerRadius = 30;
-                QuickAccessMenu.BackgroundColor = Color.FromRgba(15, 47, 79, 0.8);
+                QuickAccessMenu.BackgroundColor = Color.FromRgba(15 / 255.0, 47 / 255.0, 79 / 255.0, 0.8);
             });
         }
         #endregion
@@ -475,13 +475,12 @@ namespace MobileTicket.Forms.Content.Views.Home
             HideAssets();
             if (displayedType != HomePagePinType.None)
             {
-                // LoadBikeStations is chained with ContinueWith, so CheckPendingTicket is started
-                // but not awaited: its inner task is discarded and DisplayAssets can run before
-                // the pending ticket check ends. The continuations also run on a pool thread, not
-                // the UI thread, and they run whether or not the previous task faulted.
+                // LoadBikeStations is chained with ContinueWith on the UI context, so DisplayAssets
+                // runs after the pending ticket check ends, on the UI thread, and each step runs
+                // whether or not the previous task faulted.
                 await _vm.LoadBikeStations()
-                    .ContinueWith(async t => await CheckPendingTicket())
-                    .ContinueWith(t => DisplayAssets(new Location(HomePageMap.CameraPosition.Target.Latitude, HomePageMap.CameraPosition.Target.Longitude), HomePageMap.CameraPosition.Zoom));
+                    .ContinueWith(t => CheckPendingTicket(), TaskScheduler.FromCurrentSynchronizationContext()).Unwrap()
+                    .ContinueWith(t => DisplayAssets(new Location(HomePageMap.CameraPosition.Target.Latitude, HomePageMap.CameraPosition.Target.Longitude), HomePageMap.CameraPosition.Zoom), TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
         #endregion
