@@ -169,6 +169,7 @@ namespace MobileTicket.Forms.Content.Views.UserAccount.AddressForm
                 // Any non-address item, i.e. the manual-entry row, starts the form from an empty
                 // address.
                 SelectedAddress = new GeoApiAddress();
+                this.OnPropertyChanged(nameof(SelectedAddress));
                 ManualSelect = true;
             }
         }
