@@ -23,8 +23,12 @@ namespace MobileTicket.Forms.Converters
 
                 double? nextStopTimeOffsetMinues = null;
 
-                // Only the first entry is checked; an empty array yields default(DateTime), which
-                // lies in the past and so gives the no-time text.
+                // Only the first entry is checked; an empty array gives the no-time text.
+                if (stops.Length == 0)
+                {
+                    return Localisation.Translations.NEXTSTOPCONVERTER_NOTIMESTOP;
+                }
+
                 var dtParisNextStopTime = stops.FirstOrDefault();
                 // Rounded up, so 30 seconds away counts as 1 minute. Both sides are Paris clock
                 // times, whatever the phone's own time zone.
