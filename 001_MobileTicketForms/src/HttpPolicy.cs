@@ -23,6 +23,10 @@ namespace MobileTicket.Forms
             {
                 DisplayError();
             }
+            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
+            {
+                // The caller cancelled; nothing to report or display.
+            }
             catch (Exception e)
             {
                 Crashes.TrackError(e);
