@@ -165,6 +165,7 @@ namespace MobileTicket.Tests
             // Mandatory now (a passed date): one button, then the store and the app closes.
             alert = Check(ApplicationUpdatePriority.Mandatory, DateTimeOffset.Now.AddDays(-1), null);
             Assert.Null(alert.Accept);
+            Assert.Equal(("Update required", "A new version of the app is required. Please update it now."), (alert.Title, alert.Message));
             session.Do("tap " + alert.Cancel);
             Phone.Settle();
             Assert.Contains(Phone.Notices, n => n.StartsWith("link: market://"));

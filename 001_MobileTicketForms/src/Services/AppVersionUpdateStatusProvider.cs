@@ -92,7 +92,7 @@ namespace MobileTicket.Forms.Services
                                 }
                                 // Single-button alert: the user can only acknowledge before being
                                 // sent to the store.
-                                await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert(Translations.UPDATEAPPLICATION_RECOMMENDED_TITLE, Translations.UPDATEAPPLICATION_RECOMMENDED_MESSAGE, Translations.UPDATEAPPLICATION_RECOMMENDED_CONFIRM));
+                                await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert(Translations.UPDATEAPPLICATION_MANDATORY_TITLE, Translations.UPDATEAPPLICATION_MANDATORY_MESSAGE_NOW, Translations.UPDATEAPPLICATION_MANDATORY_CONFIRM));
                                 await Device.InvokeOnMainThreadAsync(() => _applicationStoreService.OpenAppInStore());
                                 await Device.InvokeOnMainThreadAsync(() => _closeApplicationService.Close());
                                 break;
