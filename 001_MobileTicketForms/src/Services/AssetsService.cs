@@ -39,8 +39,8 @@ namespace MobileTicket.Forms.Services
         }
 
         /// <summary>
-        /// On corrupt JSON it forces a fresh download and retries; if the server keeps returning
-        /// bad content this recurses without limit.
+        /// On corrupt JSON it forces a fresh download and retries once; if the forced download is
+        /// also bad the exception propagates to the caller.
         /// </summary>
         private async Task<AssetsConfigurationVersion> ReadAssetsVersion(CancellationToken cancellationToken, bool force = false)
         {
@@ -59,7 +59,7 @@ namespace MobileTicket.Forms.Services
                     return new JsonSerializer().Deserialize<AssetsConfigurationVersion>(reader);
                 }
             }
-            catch (JsonException)
+            catch (JsonException) when (!force)
             {
                 if (acquired)
                 {
