@@ -169,6 +169,9 @@ namespace MobileTicket.Forms.Services
             // Cancelling ends the do/while in ScanWithProximity after the current pass instead of
             // starting another one.
             cancellationTokenScan?.Cancel();
+
+            // A stopped scan raises no timeout event, so the pending pass is completed here.
+            tcsOpenDoor?.TrySetResult(false);
         }
 
         private async Task ScanWithProximity(BleAccessDeviceType deviceTypeFilter)
