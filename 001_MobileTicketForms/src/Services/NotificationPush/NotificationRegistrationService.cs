@@ -61,9 +61,10 @@ namespace MobileTicket.Forms.Services.NotificationPush
 
             using (var httpClient = await _httpClientProvider.GetClientAsync(CancellationToken.None))
             {
-                await httpClient.PutAsync(requestUri: "api/notifications/installations",
+                var response = await httpClient.PutAsync(requestUri: "api/notifications/installations",
                                           content: JsonContent.Of(deviceInstallation),
                                           cancellationToken: CancellationToken.None);
+                response.EnsureSuccessStatusCode();
             }
 
             // Saved only after the PUT returns. The stored push channel is what
