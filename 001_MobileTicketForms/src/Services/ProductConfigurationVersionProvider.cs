@@ -75,11 +75,11 @@ namespace MobileTicket.Forms.Services
                         silently).ConfigureAwait(false);
                 }
 
-                // refresh when the stored data is missing or older than 1 hour
+                // refresh when forced, or when the stored data is missing or older than 1 hour
                 var cacheTimeSpan = TimeSpan.FromHours(1);
                 // Example: last update at 10:00 UTC stays valid until 11:00 UTC; a missing record
                 // always counts as stale.
-                var isDataValid = updateData != null &&
+                var isDataValid = !force && updateData != null &&
                                   DateTime.UtcNow.Subtract(cacheTimeSpan) <= updateData.LastUpdatedAt; 
                 if (!isDataValid)
                 {
