@@ -51,7 +51,7 @@ namespace MobileTicket.Forms.Services
                             {
                                 // GeoJSON coordinates are X = longitude, Y = latitude, while
                                 // Location takes latitude first.
-                                stret.Points.Add(new Location(point.Y, point.X));
+                                stret.Points.Add(new Xamarin.Essentials.Location(point.Y, point.X));
                             }
 
                             streets.Add(stret);
