@@ -178,7 +178,7 @@ namespace MobileTicket.Forms.Services.Transport
         {
             TransportStationsConfigurationVersion returnValue = null;
 
-            _updateContentSemaphore.WaitAsync();
+            _updateContentSemaphore.Wait();
             try
             {
                 // json file is optionnal
