@@ -65,6 +65,26 @@ namespace MobileTicket.Tests
             Assert.Equal(activation.Barcode, ShownTicket().Activation.Barcode);
             Assert.Equal(2, ShownTicket().Activation.PassengerCount);
             Show(session, "tap Close");
+
+            // A ticket used up on the server since the list was loaded is refused, with no report.
+            UserContractInformation usedUp;
+            lock (session.Store)
+            {
+                usedUp = session.Store.NewContract(me, session.Store.Product(TenTrips), 1);
+            }
+
+            session.App.SendResume();
+            Phone.Settle();
+            lock (session.Store)
+            {
+                usedUp.RemainingActivationCount = 0;
+            }
+
+            var refused = ActivateFromList(session, "10 trips");
+            Assert.Contains("400 (Bad Request)", refused);
+            Assert.DoesNotContain("Your ticket is validated", refused);
+            Assert.Single(me.Activations);
+            session.Do("Back");
         }
 
         [Fact]

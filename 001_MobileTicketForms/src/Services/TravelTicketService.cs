@@ -51,8 +51,8 @@ namespace MobileTicket.Forms.Services
                     JsonContent.Of(request), 
                     cancellationToken);
                 
-                // The status is not checked here; whatever the response deserializes to is added
-                // as an activation.
+                // Throws on a non-success status before anything is added as an activation.
+                response.EnsureSuccessStatusCode();
                 var activation = await (response).DeserializeJsonAsAsync<ProductActivationResult>();
                 _activationsProvider.AddActivation(activation);
                 await _contractsProvider.RefreshAsync(true, cancellationToken);
@@ -76,6 +76,7 @@ namespace MobileTicket.Forms.Services
                     JsonContent.Of(request), 
                     cancellationToken);
                 
+                response.EnsureSuccessStatusCode();
                 var activation = await
                     (response)
                     .DeserializeJsonAsAsync<ProductActivationResult>();
