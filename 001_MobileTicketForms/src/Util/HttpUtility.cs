@@ -92,8 +92,8 @@ namespace MobileTicket.Forms.Util
 
                 if (valuePos == -1)
                 {
-                    // A segment without "=" becomes a value with a null name, which Dictionary.Add
-                    // rejects with an exception.
+                    // A segment without "=" becomes a value with a null name, which is not added
+                    // to the result.
                     name = null;
                     valuePos = namePos;
                 }
@@ -113,7 +113,8 @@ namespace MobileTicket.Forms.Util
                 value = System.Net.WebUtility.UrlDecode(decoded.Substring(valuePos, valueEnd - valuePos));
 
                 // A repeated name throws, since Add does not overwrite.
-                result.Add(name, value);
+                if (name != null)
+                    result.Add(name, value);
                 if (namePos == -1)
                     break;
             }
