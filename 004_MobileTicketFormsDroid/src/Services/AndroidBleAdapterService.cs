@@ -12,7 +12,7 @@ namespace MobileTicket.Forms.Droid.Services
         public void Enable()
         {
             var bleAdapter = BluetoothAdapter.DefaultAdapter;
-            if (!bleAdapter.IsEnabled)
+            if (bleAdapter != null && !bleAdapter.IsEnabled)
             {
                 bleAdapter.Enable();
             }
