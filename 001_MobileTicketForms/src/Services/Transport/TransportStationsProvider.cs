@@ -78,10 +78,10 @@ namespace MobileTicket.Forms.Services.Transport
                     await HttpPolicy.ExecuteAsync(token => UpdateFromServerAsync(cancellationToken: token), cancellationToken, silently)
                                     .ConfigureAwait(false);
 
-                // Refreshes when there is no update record or the last update is more than 24
-                // hours old. For example, an update at 08:00 UTC yesterday is refreshed after
-                // 08:00 UTC today.
-                if (transportStationFileInformation == null ||
+                // Refreshes when forced, when there is no update record or the last update is more
+                // than 24 hours old. For example, an update at 08:00 UTC yesterday is refreshed
+                // after 08:00 UTC today.
+                if (force || transportStationFileInformation == null ||
                     DateTime.UtcNow.Subtract(TimeSpan.FromDays(1)) > transportStationFileInformation.LastUpdatedAt)
                 {
                     await HttpPolicy.ExecuteAsync(token => UpdateFromServerAsync(cancellationToken: token, transportStationFileInformation), cancellationToken, silently)
