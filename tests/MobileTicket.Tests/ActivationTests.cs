@@ -17,7 +17,7 @@ using Xunit;
 namespace MobileTicket.Tests
 {
     /// <summary>
-    /// Activating travel tickets (J4 to J7). The contract is bought on the server's side (its
+    /// Activating travel tickets. The contract is bought on the server's side (its
     /// Store) as a precondition; everything after that goes through the app.
     /// </summary>
     public class ActivationTests

@@ -21,7 +21,7 @@ using static MobileTicket.Tests.AppSession;
 
 namespace MobileTicket.Tests
 {
-    /// <summary>The review request after an activation (J20) and the app version check (J1).</summary>
+    /// <summary>The review request after an activation and the app version check.</summary>
     public class ReviewAndVersionTests
     {
         private const int DayPass = 3;
