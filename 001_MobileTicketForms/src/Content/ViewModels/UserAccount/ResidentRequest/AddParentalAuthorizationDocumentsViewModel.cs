@@ -116,7 +116,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
                 var documentData = await _parentalAuthorizationDocumentProvider.GetParententalAuthorizationDocumentModelPdfAsync();
                 if (documentData != null) {
 
-                    SaveOrShareFile("AutorisationParentale.pdf", "Authorisation parentale", documentData, "application/pdf");
+                    await SaveOrShareFile("AutorisationParentale.pdf", "Authorisation parentale", documentData, "application/pdf");
                 }
             } catch (Exception ex) {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
@@ -126,32 +126,27 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest
             }
         }
 
-        private async void SaveOrShareFile(string fileName, string shareTitle, byte[] data, string mimeType) {
-            try {
-                // The file is always written to the cache directory first, because that path is the
-                // one handed to the share sheet on non-Android platforms.
-                string fileAbsolutePath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, fileName);
-                System.IO.File.WriteAllBytes(fileAbsolutePath, data);
+        private async Task SaveOrShareFile(string fileName, string shareTitle, byte[] data, string mimeType) {
+            // The file is always written to the cache directory first, because that path is the
+            // one handed to the share sheet on non-Android platforms.
+            string fileAbsolutePath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, fileName);
+            System.IO.File.WriteAllBytes(fileAbsolutePath, data);
  
-                // On Android the file is written a second time under AppDataDirectory and opened with
-                // the launcher instead of shared, so the user gets a viewer for the PDF directly.
-                if (Device.RuntimePlatform == "Android" && !string.IsNullOrEmpty(Xamarin.Essentials.FileSystem.AppDataDirectory)) {
-                    string fileSystemPath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, fileName);
-                    System.IO.File.WriteAllBytes(fileSystemPath, data);
-                    var androidFile = new ReadOnlyFile(fileSystemPath, mimeType);
-                    await Launcher.OpenAsync(new OpenFileRequest(shareTitle, androidFile));
-                }
-                else
+            // On Android the file is written a second time under AppDataDirectory and opened with
+            // the launcher instead of shared, so the user gets a viewer for the PDF directly.
+            if (Device.RuntimePlatform == "Android" && !string.IsNullOrEmpty(Xamarin.Essentials.FileSystem.AppDataDirectory)) {
+                string fileSystemPath = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, fileName);
+                System.IO.File.WriteAllBytes(fileSystemPath, data);
+                var androidFile = new ReadOnlyFile(fileSystemPath, mimeType);
+                await Launcher.OpenAsync(new OpenFileRequest(shareTitle, androidFile));
+            }
+            else
+            {
+                await Share.RequestAsync(new ShareFileRequest
                 {
-                    await Share.RequestAsync(new ShareFileRequest
-                    {
-                        Title = shareTitle,
-                        File = new ShareFile(fileAbsolutePath,  mimeType)
-                    });
-                }
-            } catch (Exception ex) {
-                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
-                _errorModalService.DisplayError("Error opening file", this);
+                    Title = shareTitle,
+                    File = new ShareFile(fileAbsolutePath,  mimeType)
+                });
             }
         }
         internal async Task CaptureResidenceDocument()
