@@ -218,9 +218,6 @@ namespace MobileTicket.Forms.Content.ViewModels.RequestReview
                 // call.
                 using (HttpClient client = await _httpClientProvider.GetClientAsync(CancellationToken.None))
                 {
-                    // No timeout is set, so a hung request leaves the loading page up
-                    // indefinitely.
-                    client.Timeout = Timeout.InfiniteTimeSpan;
                     if (client == null)
                         throw new NetworkInformationException();
 
