@@ -1,14 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Backend;
 using Braverix.MTicket.Shared.Account;
 using CommonServiceLocator;
 using MobileTicket.Forms;
+using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.Content.ViewModels.UserAccount.ResidentRequest;
 using MobileTicket.Forms.Content.Views.UserAccount.ResidentRequest;
 using MobileTicket.Forms.ExtensionMethods;
+using MobileTicket.Forms.Infrastructure.Http;
+using MobileTicket.Forms.Services;
 using MobileTicket.Forms.Services.CustomerSubscriptionRequest;
 using MobileTicket.PhoneStandIn;
 using Xunit;
@@ -134,6 +138,19 @@ namespace MobileTicket.Tests
             session.Do("back");
             Assert.Contains("was refused: The proof of residence is too old.", session.Do("tap PassInfo"));
             Assert.Contains("<FirstName>", session.Do("tap Apply"));
+
+            // At the next start, a profile cache that no longer reads is skipped and the profiles come from the server.
+            lock (session.Store)
+            {
+                me.Profiles.Add(new CustomerProfile { Type = CustomerProfileType.Resident, StartDate = DateTimeOffset.UtcNow.AddHours(-1), EndDate = DateTimeOffset.UtcNow.AddYears(1) });
+            }
+
+            var cypher = ServiceLocator.Current.GetInstance<ICypherFileService>();
+            cypher.StoreEncrypted(FilePaths.CUSTOMERPROFILES, "not a profile list");
+            var profiles = new CustomerProfileService(cypher, ServiceLocator.Current.GetInstance<IProvideHttpClient>(),
+                ServiceLocator.Current.GetInstance<IProvideContracts>(), ServiceLocator.Current.GetInstance<ICustomerSubscriptionRequestProvider>());
+            AppSession.Run(() => profiles.RefreshAsync(false, CancellationToken.None));
+            Assert.Contains(profiles.GetProfiles(), x => x.Type == CustomerProfileType.Resident);
         }
 
         /// <summary>

@@ -166,9 +166,16 @@ namespace MobileTicket.Forms.Services
             var cypheredJson = _cypherFileService.ReadEncrypted(FilePaths.CUSTOMERPROFILES);
             if (cypheredJson != null)
             {
-                // Decryption or JSON errors are not caught here and reach RefreshAsync's handler,
-                // which skips the server fetch for that call.
-                return JsonConvert.DeserializeObject<List<CustomerProfile>>(cypheredJson);
+                // A file that decrypts but no longer reads as a list counts as no file, so the
+                // refresh still fetches the profiles from the server.
+                try
+                {
+                    return JsonConvert.DeserializeObject<List<CustomerProfile>>(cypheredJson);
+                }
+                catch (JsonException ex)
+                {
+                    Crashes.Crashes.TrackError(ex);
+                }
             }
 
             return null;
@@ -184,7 +191,14 @@ namespace MobileTicket.Forms.Services
             var cypheredJson = _cypherFileService.ReadEncrypted(FilePaths.CUSTOMERPICTURE);
             if (cypheredJson != null)
             {
-                return JsonConvert.DeserializeObject<CustomerPicture>(cypheredJson);
+                try
+                {
+                    return JsonConvert.DeserializeObject<CustomerPicture>(cypheredJson);
+                }
+                catch (JsonException ex)
+                {
+                    Crashes.Crashes.TrackError(ex);
+                }
             }
 
             return null;
