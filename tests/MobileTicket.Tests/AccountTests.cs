@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -43,6 +44,23 @@ namespace MobileTicket.Tests
             Assert.Contains("Waiting for the confirmation of your e-mail address.", pending);
             Assert.Equal((me.Mail, me.State), ("bob@example.com", Backend.AccountState.MailValidationPending));
             session.Do("OK");
+
+            // Once the page is left it stops asking the server; coming back reads the state again.
+            var left = (UserAccountDataViewModel)session.App.MainPage.Navigation.NavigationStack.Last().BindingContext;
+            session.Do("back");
+            using (var http = new HttpClient())
+            {
+                Task.Run(() => http.GetStringAsync(store.Outbox.Last(x => x.To == "bob@example.com").Body)).GetAwaiter().GetResult();
+            }
+
+            var watch = Stopwatch.StartNew();
+            while (watch.Elapsed < TimeSpan.FromSeconds(17))
+            {
+                Phone.RunOne(10);
+            }
+
+            Assert.Equal("Waiting for the confirmation of your e-mail address.", left.RegisterMailMessage);
+            Assert.Contains("Your e-mail address is confirmed.", session.Do("tap My account"));
 
             // Another phone's account already holds this address, with a ticket.
             Customer other;

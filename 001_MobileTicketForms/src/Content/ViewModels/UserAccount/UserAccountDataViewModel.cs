@@ -128,8 +128,8 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
         }
 
         /// <summary>
-        /// The finalizer only stops the timer. While the timer keeps firing and holds a reference
-        /// to this instance, it can keep the view model alive.
+        /// The finalizer only stops the timer. A running timer holds a reference to this instance,
+        /// so the page stops it (CleanTimer) when it disappears.
         /// </summary>
         ~UserAccountDataViewModel()
         {
@@ -271,7 +271,7 @@ namespace MobileTicket.Forms.Content.ViewModels.UserAccount
             }
         }
 
-        private void CleanTimer()
+        public void CleanTimer()
         {
             if (_timer != null)
             {

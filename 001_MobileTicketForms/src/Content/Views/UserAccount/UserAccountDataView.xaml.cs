@@ -42,6 +42,9 @@ namespace MobileTicket.Forms.Content.Views.UserAccount
         {
             // Pages pushed from here show this title on their back button.
             Title = Localisation.Translations.BACK_BUTTON_DEFAULT;
+            // Polling stops while the page is hidden; OnAppearing starts it again for a pending
+            // state.
+            _vm.CleanTimer();
             base.OnDisappearing();
         }
     }
