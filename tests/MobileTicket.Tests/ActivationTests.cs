@@ -5,8 +5,10 @@ using System.Threading.Tasks;
 using Braverix.MTicket.Shared.Account;
 using Braverix.MTicket.Shared.Transport;
 using CommonServiceLocator;
+using MobileTicket.Forms.Configuration;
 using MobileTicket.Forms.Content.ViewModels.ETickets;
 using MobileTicket.Forms.Content.ViewModels.TravelTickets;
+using MobileTicket.Forms.Infrastructure.Http;
 using MobileTicket.Forms.Services;
 using MobileTicket.Forms.Services.Transport;
 using MobileTicket.PhoneStandIn;
@@ -102,10 +104,11 @@ namespace MobileTicket.Tests
             session.App.SendResume();
             Phone.Settle();
 
-            // Before the window: the app says the ticket is not valid yet and asks the server nothing.
+            // Before the window: the app says from when the ticket is valid and asks the server nothing.
             var list = OpenActivationList(session);
             session.Do(Item(list, "Resident free ride"));
-            Assert.Contains("*** Resident free ride: This ticket cannot be validated yet.", session.Do("Validate"));
+            var from = string.Format("valid from {0:dd/MM/yyyy} at {0:HH:mm}.", TimeZoneInfo.ConvertTime(profile.StartDate.Value, TimeZoneInfo.Local));
+            Assert.Contains("*** Resident free ride: This ticket cannot be validated yet. It is " + from, session.Do("Validate"));
             session.Do("Validate");
             Assert.Empty(me.Activations);
 
@@ -125,6 +128,12 @@ namespace MobileTicket.Tests
             var activation = me.Activations.Single();
             Assert.Equal(FreeRide, activation.ProductId);
             Assert.Equal(0, activation.ContractId);
+
+            // A list built before the product configuration has loaded stays empty instead of failing.
+            var beforeConfiguration = new ActivateTravelTicketViewModel(Locate<ITravelTicketService>(), new ProductConfigurationVersionProvider(Locate<IProvideHttpClient>()),
+                Locate<IProvideContracts>(), Locate<ILoadingPageService>(), Locate<IProvideActivations>(), Locate<IParkingActivationsProvider>(), Locate<INotificationService>(),
+                Locate<IProvideNotificationInformation>(), Locate<IProvideBikeRentalTicketActivations>(), Locate<INetworkService>(), Locate<ICustomerProfileService>());
+            Assert.Empty(beforeConfiguration.Contracts);
         }
 
         [Fact]

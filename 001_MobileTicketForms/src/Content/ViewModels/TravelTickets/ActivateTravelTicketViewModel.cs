@@ -293,7 +293,7 @@ namespace MobileTicket.Forms.Content.ViewModels.TravelTickets
 
                             await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert(
                                 productConfig.GetProductName(contract.ProductId),
-                                Translations.TRAVELTICKET_VALIDFROM,
+                                string.Format(Translations.TRAVELTICKET_VALIDFROM, TimeZoneInfo.ConvertTime(nextFreeRideTime.StartDate, TimeZoneInfo.Local)),
                                 Translations.ACTIVATETRAVELTICKETVIEWMODEL_ACTIVATEOK));
                         }
                     }
@@ -332,9 +332,10 @@ namespace MobileTicket.Forms.Content.ViewModels.TravelTickets
             Contracts.Clear();
 
             var contracts = _contractsProvider.Get();
-            // A synthetic free-ride row is only considered when no free e-ticket contract is New
-            // or Active and already started; otherwise the real contract already covers it.
-            if (contracts == null || !contracts.Any(c => configurationVersion.GetProductType(c.ProductId) == ProductOrderType.FreeETicket && (c.State == "New" || c.State == "Active") && c.StartDate.HasValue && c.StartDate.IsBefore(DateTimeOffset.Now)))
+            // A synthetic free-ride row is only considered once the product configuration is
+            // loaded, and when no free e-ticket contract is New or Active and already started;
+            // otherwise the real contract already covers it.
+            if (configurationVersion != null && (contracts == null || !contracts.Any(c => configurationVersion.GetProductType(c.ProductId) == ProductOrderType.FreeETicket && (c.State == "New" || c.State == "Active") && c.StartDate.HasValue && c.StartDate.IsBefore(DateTimeOffset.Now))))
             {
                 var freeProductId = _contractsProvider.GetActiveFreeRideProduct();
 
